@@ -1,0 +1,11 @@
+using System;
+
+namespace prirotra.DotNet
+{
+    public struct DevicePerformance
+    {
+        public int RetryAttempts;
+
+        public TimeSpan RetryAttemptDelay;
+    }
+}

@@ -1,0 +1,7 @@
+namespace prirotra.DotNet
+{
+    public interface ICopyable<T>
+    {
+        T Copy();
+    }
+}

@@ -1,0 +1,7 @@
+namespace prirotra.DotNet
+{
+    public interface IHasId<T>
+    {
+        T Id { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace prirotra.DotNet
+{
+    public interface IHasMainValue<T>
+    {
+        T Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace prirotra.DotNet
+{
+    public interface IHasModel<T> where T : ModelBase
+    {
+        T Model { get; }
+    }
+}

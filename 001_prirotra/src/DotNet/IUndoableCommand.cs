@@ -1,0 +1,9 @@
+namespace prirotra.DotNet
+{
+    public interface IUndoableCommand
+    {
+        void Do();
+
+        void UnDo();
+    }
+}

@@ -1,0 +1,7 @@
+namespace prirotra.DotNet
+{
+    public enum OperationState
+    {
+        START, RUNNING, END, ERROR
+    }
+}

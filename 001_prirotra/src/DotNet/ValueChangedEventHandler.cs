@@ -1,0 +1,4 @@
+namespace prirotra.DotNet
+{
+    public delegate void ValueChangedEventHandler<T>( T from , T to );
+}

@@ -1,0 +1,10 @@
+using System.Net.Http.Headers;
+
+namespace prirotra.Update.Interfaces {
+    public interface ICurrentVersionSource {
+
+        string GetCurrentVersionName();
+
+    }
+
+}

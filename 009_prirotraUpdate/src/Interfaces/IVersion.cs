@@ -1,0 +1,8 @@
+namespace prirotra.Update.Interfaces {
+    public interface IVersion {
+
+        string Name { get; set; }
+
+    }
+
+}
