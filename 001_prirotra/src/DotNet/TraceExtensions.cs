@@ -22,8 +22,8 @@ namespace prirotra.DotNet
 		/// depth is ignored; the call only forwards to the overload without it.
 		/// </summary>
 		[Obsolete("use exception extensions. depth is always ignored.")] public static void TraceErrorException(Exception ex, int depth, bool dontFlush = false) => TraceErrorException(ex, dontFlush);
-		[Obsolete("use exception extensions")] public static void TraceErrorException(Exception ex, bool dontFlush = false) => ex.TraceError(!dontFlush, shareWithUser: true);
-		[Obsolete("use exception extensions")] public static void TraceInfoException(Exception ex) => ex.TraceInfo();
+		[Obsolete("use exception extensions")] public static void TraceErrorException(this Exception ex, bool dontFlush = false) => ex.TraceError(!dontFlush, shareWithUser: true);
+		[Obsolete("use exception extensions")] public static void TraceInfoException(this Exception ex) => ex.TraceInfo();
 
 		/// <param name="targetFolderPath">If null then targeting .TraceInformation() etc. will not make any attempts to write the content to the custom file. Otherwise this method will create a file under the target path with a name based on the current time and id of the hosting process id. Makes no attempt to follow up on writes to the listener and its content</param>
 		/// <param name="deleteFilesOlderThan">If passed then in any case old files will be removed in the directory before starting the trace</param>

@@ -24,7 +24,7 @@ namespace prirotra.DotNet
 					return;
 				}
 				catch (Exception ex)
-				{ ex.TraceError(dontFlush: true); }
+				{ ex.TraceError(flush: false); }
 				System.Diagnostics.Trace.TraceInformation($"{debugName} failed. retrying ...");
 				await Task.Delay(devicePerformance.RetryAttemptDelay);
 			}

@@ -12,5 +12,14 @@ namespace prirotra.DotNet
         {
             writer.WriteValue(value.Value);
         }
+
+        /// <summary>
+        /// Reads the bare value into the existing object, which the owner has created.
+        /// </summary>
+        protected override object ReadJson(JsonReader reader, System.Type objectType, PropertyModelBase<T> existingValue)
+        {
+            existingValue.Value = (T)global::System.Convert.ChangeType(reader.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            return existingValue;
+        }
     }
 }

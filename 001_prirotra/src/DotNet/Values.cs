@@ -37,7 +37,7 @@ namespace prirotra.DotNet
 		/// Only files strictly older than maxAgeDays are yielded.
 		/// </summary>
 		static public IEnumerable<string>
-			OldFiles(IEnumerable<string> potential, double maxAgeDays = 30)
+			OldFiles(this IEnumerable<string> potential, double maxAgeDays = 30)
 		{
 			var currentTime = DateTime.UtcNow;
 			foreach (var file in potential)
@@ -445,7 +445,7 @@ namespace prirotra.DotNet
 			scene.RootNode = new Node();
 		}
 
-		static public Node Add(this Scene scene, Assimp.Mesh p, Matrix4x4? transform = null, Node targetNode = null)
+		static public Node Add(this Scene scene, Assimp.Mesh p, System.Numerics.Matrix4x4? transform = null, Node targetNode = null)
 		{
 			targetNode = targetNode ?? scene.RootNode;
 			scene.Meshes.Add(p);

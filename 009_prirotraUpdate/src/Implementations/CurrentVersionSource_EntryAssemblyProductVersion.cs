@@ -1,4 +1,4 @@
-using prirotra.DotNet.Abbreviations;
+using static prirotra.DotNet.Abbreviations;
 using prirotra.Update.Interfaces;
 
 namespace prirotra.Update.Implementations {

@@ -10,10 +10,11 @@ namespace prirotra.DotNet.Hashing
 	{
 		public static byte[] HashFileCrc32(string path)
 		{
-			Force.Crc32.Crc32Algorithm d = new();
+			System.IO.Hashing.Crc32 d = new();
 			using (FileStream fs = File.OpenRead(path))
-				d.ComputeHash(fs);
-			var computedCrcBytes = d.Hash;
+				d.Append(fs);
+			// Big-endian, as the reversal below expects.
+			var computedCrcBytes = d.GetCurrentHash().Reverse().ToArray();
 			// Reversed so the CRC bytes come out in the opposite order to Hash. The array is
 			// reversed in place.
 			Array.Reverse(computedCrcBytes);

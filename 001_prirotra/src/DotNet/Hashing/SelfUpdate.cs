@@ -23,7 +23,7 @@ namespace prirotra.DotNet.Hashing
         /// </summary>
         public string OldFilesSuffix { get; set; } = ".old";
 
-        public string VersionCacheFolder { get; set; } = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), Abbreviations.ProductPathPart(), "Cache" );
+        public string VersionCacheFolder { get; set; } = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), prirotra.DotNet.Abbreviations.ProductPathPart(), "Cache" );
 
         public string TargetVersionCachePath
         {
@@ -35,7 +35,7 @@ namespace prirotra.DotNet.Hashing
             }
         }
 
-        protected readonly string _ThisApplicationRootFolder = Path.GetDirectoryName( Abbreviations.ExeInfo.FileName );
+        protected readonly string _ThisApplicationRootFolder = Path.GetDirectoryName( prirotra.DotNet.Abbreviations.ExeInfo.FileName );
 
         private readonly HttpClient _HttpClient;
 
@@ -110,7 +110,7 @@ namespace prirotra.DotNet.Hashing
         {
             string targetVersionPath = TargetVersionCachePath;
 
-            foreach( string otherVersion in Abbreviations.UnusedFiles( Directory.EnumerateFiles( VersionCacheFolder , "*.zip" , SearchOption.AllDirectories ).Where( t => t != targetVersionPath ) , keepLastAccessedDays ) )
+            foreach( string otherVersion in prirotra.DotNet.Abbreviations.UnusedFiles( Directory.EnumerateFiles( VersionCacheFolder , "*.zip" , SearchOption.AllDirectories ).Where( t => t != targetVersionPath ) , keepLastAccessedDays ) )
             {
                 File.Delete( otherVersion );
             }
@@ -170,7 +170,7 @@ namespace prirotra.DotNet.Hashing
                 return Name.GetHashCode();
             }
 
-            public bool IsCurrent => Name == "v" + Abbreviations.ApplicationInfo.ProductVersion; // NonNull
+            public bool IsCurrent => Name == "v" + prirotra.DotNet.Abbreviations.ApplicationInfo.ProductVersion; // NonNull
         }
 
         public async Task UpdateTargetVersionAsync( Uri requestUri )
