@@ -1,5 +1,4 @@
 using prirotra.Mesh.Sharp;
-using geometry3Sharp;
 using System;
 using System.Buffers;
 using System.Collections.Generic;
@@ -205,6 +204,10 @@ namespace prirotra.DotNet
 
         protected override unsafe GetLongFunc UnmanagedRequiredMemoryAction => GetPointCloudRequiredMemory;
 
+        /// <remarks>The native kernel has no entry point that deletes points of a cloud.</remarks>
+        public override void DeleteVertices(int[] selection, int selectionDimension = 1)
+            => throw new NotSupportedException("deleting points of a point cloud");
+
         /// <summary>
         /// writes point cloud into pcd format in memory
         /// </summary>
@@ -218,7 +221,7 @@ namespace prirotra.DotNet
             {
                 return StorePointCloudToPcdInMemory(Value, applyPcdTransformation, presult);
             }, nameof(StorePointCloudToPcdInMemory));
-            return result.ToManaged(freeOnRelease: true);
+            return result.ToManaged(dispose: true);
         }
 
         public unsafe int PointCount

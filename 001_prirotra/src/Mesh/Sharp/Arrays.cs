@@ -203,9 +203,9 @@ namespace prirotra.Mesh.Sharp
         }
 
         /// <summary>
-        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <see cref="deleteUnmanaged"/>
+        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <paramref name="dispose"/>
         /// </summary>
-        public static unsafe double[] ToManaged(this UnmanagedArray_double array, bool deleteUnmanaged = true)
+        public static unsafe double[] ToManaged(this UnmanagedArray_double array, bool dispose = true)
         {
             Preconditions.Require(array.Data != null, "valid data pointer");
 
@@ -214,7 +214,7 @@ namespace prirotra.Mesh.Sharp
             Marshal.Copy((IntPtr) array.Data, managed, 0, managed.Length);
 
             // A failed delete is only traced, and the copied data is still returned.
-            if (deleteUnmanaged)
+            if (dispose)
                 try
                 {
                     array.Delete().ThrowIfError();
@@ -228,9 +228,9 @@ namespace prirotra.Mesh.Sharp
         }
 
         /// <summary>
-        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <see cref="deleteUnmanaged"/>
+        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <paramref name="dispose"/>
         /// </summary>
-        public static unsafe int[] ToManaged(this UnmanagedArray_int array, bool deleteUnmanaged = true)
+        public static unsafe int[] ToManaged(this UnmanagedArray_int array, bool dispose = true)
         {
             Preconditions.Require(array.Data != null, "valid data pointer");
 
@@ -238,7 +238,7 @@ namespace prirotra.Mesh.Sharp
 
             Marshal.Copy((IntPtr) array.Data, managed, 0, managed.Length);
 
-            if (deleteUnmanaged)
+            if (dispose)
                 try
                 {
                     array.Delete().ThrowIfError();
@@ -252,9 +252,9 @@ namespace prirotra.Mesh.Sharp
         }
 
         /// <summary>
-        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <see cref="deleteUnmanaged"/>
+        /// Converts an unmanaged array to a managed array. Deletes the unmanaged instance depending on <paramref name="dispose"/>
         /// </summary>
-        public static unsafe byte[] ToManaged(this UnmanagedBuffer array, bool deleteUnmanaged = true)
+        public static unsafe byte[] ToManaged(this UnmanagedBuffer array, bool dispose = true)
         {
             Preconditions.Require(array.Data != null, "valid data pointer");
 
@@ -262,7 +262,7 @@ namespace prirotra.Mesh.Sharp
 
             Marshal.Copy((IntPtr) array.Data, managed, 0, managed.Length);
 
-            if (deleteUnmanaged)
+            if (dispose)
                 try
                 {
                     array.Delete().ThrowIfError();

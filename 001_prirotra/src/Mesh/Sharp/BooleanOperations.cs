@@ -131,7 +131,7 @@ namespace prirotra.Mesh.Sharp
 							// mesh together with the placement used in the call.
 							parameters.meshA.StoreToFile(
 								Path.Combine(DebugOutputFolderPath, nameStr + "_A.82msh"),
-								unTransformMatrix: parameters.matrixA
+								transformMatrix: parameters.matrixA
 								);
 						}
 						catch(Exception e)
@@ -142,7 +142,7 @@ namespace prirotra.Mesh.Sharp
 						{
 							parameters.meshB.StoreToFile(
 								Path.Combine(DebugOutputFolderPath, nameStr + "_B.82msh"),
-								unTransformMatrix: parameters.matrixB
+								transformMatrix: parameters.matrixB
 								);
 						}
 						catch(Exception e)

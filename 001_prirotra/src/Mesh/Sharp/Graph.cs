@@ -44,7 +44,7 @@ namespace prirotra.Mesh.Sharp
 		/// throwing. The native Result is not checked, so a returned error code also goes
 		/// unnoticed.
 		/// </summary>
-		public static unsafe GraphHandle CreateTriangleGraph(MeshHandle mesh, int subdiv)
+		public static unsafe GraphHandle CreateTriangleGraph(this MeshHandle mesh, int subdiv = 0)
 		{
 			void* outGraphPtr = null;
 			try

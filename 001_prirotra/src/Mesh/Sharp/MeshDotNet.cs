@@ -1,12 +1,9 @@
 using SharpDX;
 using System.Runtime.CompilerServices;
 using prirotra.DotNet;
-using prirotra.DotNet.Extensions;
-using geometry3Sharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using CSD = System.Diagnostics;
-using Point = geometry3Sharp.Vector3d;
 
 namespace prirotra.Mesh.Sharp
 {

@@ -90,6 +90,13 @@ namespace prirotra.Mesh.Sharp
             return deassembled_box.ToManaged(dispose: true);
         }
 
+        /// <summary><see cref="ReadBoundingBox"/> as a box.</summary>
+        public SharpDX.BoundingBox GetBoundingBox()
+        {
+            var box = ReadBoundingBox();
+            return new SharpDX.BoundingBox(new SharpDX.Vector3((float)box[0], (float)box[1], (float)box[2]), new SharpDX.Vector3((float)box[3], (float)box[4], (float)box[5]));
+        }
+
         /// <summary>
         /// serializes the mesh to drc format and writes it to the file [filePath]
         /// </summary>
@@ -288,7 +295,7 @@ namespace prirotra.Mesh.Sharp
         /// 0: split all triangles, 1: no split performed
         /// </param>
         public unsafe void ApplyPhongBreak(
-            double dotLimit
+            double dotLimit = 0.8
         )
         {
             using (var __1 = new ScopeTracer(nameof(ApplyTriangleMeshPhongBreak)))
@@ -349,7 +356,7 @@ namespace prirotra.Mesh.Sharp
         /// <summary>
         /// create AssImp scene from mesh
         /// </summary>
-        public static Assimp.Scene ToScene(this Assimp.Mesh p, Assimp.Matrix4x4? transform = null)
+        public static Assimp.Scene ToScene(this Assimp.Mesh p, System.Numerics.Matrix4x4? transform = null)
         {
             var scene = new Assimp.Scene();
             scene.Initialize();
@@ -379,7 +386,7 @@ namespace prirotra.Mesh.Sharp
         /// <summary>
         /// Export triangle mesh via assimp.
         /// </summary>
-        public static Assimp.ExportDataBlob ExportUsingAssimp(this MeshHandle p, string exportFormatId, Assimp.Matrix4x4? transform = null)
+        public static Assimp.ExportDataBlob ExportUsingAssimp(this MeshHandle p, string exportFormatId, System.Numerics.Matrix4x4? transform = null)
         {
             using var context = new Assimp.AssimpContext();
             var scene = p.ToAssimp().ToScene(transform);
@@ -522,7 +529,7 @@ namespace prirotra.Mesh.Sharp
         /// <summary>
         /// Delete duplicate vertices from triangle mesh within epsilon
         /// </summary>
-        public static void DeleteEpsilonDuplicateVertices(this MeshHandle p, double epsilon)
+        public static void DeleteEpsilonDuplicateVertices(this MeshHandle p, double epsilon = 0.00001)
             => Editing.Merge.DeleteTriangleMeshEpsilonDuplicateVertices(p, epsilon);
         
         /// <summary>

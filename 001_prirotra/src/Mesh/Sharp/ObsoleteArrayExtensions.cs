@@ -1,7 +1,6 @@
 using System.Runtime.ConstrainedExecution;
 using System.Security;
 using prirotra.DotNet;
-using prirotra.DotNet.Extensions;
 
 namespace prirotra.Mesh.Sharp
 {

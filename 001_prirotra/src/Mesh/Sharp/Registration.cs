@@ -1,11 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using prirotra.DotNet;
-using Rotation = geometry3Sharp.Quaternionf;
-using Position = geometry3Sharp.Vector3f;
-using ColorOrNormal = geometry3Sharp.Vector3f;
-using UV = geometry3Sharp.Vector2f;
-using Scale = geometry3Sharp.Vector3f;
      
 namespace prirotra.Mesh.Sharp
 {
@@ -26,7 +21,7 @@ namespace prirotra.Mesh.Sharp
                 var result = new double[7];
                 fixed(double* resultPtr = result, originPtr = origin, targetPtr = target)
                 {
-                    var resultUnmanaged = new UnmanagedArray_double(resultPtr, result.Length, dim: 1);
+                    var resultUnmanaged = new UnmanagedArray_double(resultPtr, result.Length, 1);
                     using (var __1 = new ScopeTracer(nameof(GetThreePointPose)))
                     {
                         // Origin and target are passed as rows of 3 coordinates.
@@ -50,7 +45,7 @@ namespace prirotra.Mesh.Sharp
                 fixed(double* resultPtr = result, fromPtr = pFromPoints, toPtr = pToPoints)
                 {
                     // The 16 values are laid out as rows of 4.
-                    var resultUnmanaged = new UnmanagedArray_double(resultPtr, result.Length, dim: 4);
+                    var resultUnmanaged = new UnmanagedArray_double(resultPtr, result.Length / 4, 4);
                     using (var __1 = new ScopeTracer(nameof(GetThreePointTransformation)))
                     {
                         GetThreePointTransformation(pFromPoints.ToUnmanaged(fromPtr, 3), pToPoints.ToUnmanaged(toPtr, 3), &resultUnmanaged).ThrowIfError();
@@ -77,8 +72,8 @@ namespace prirotra.Mesh.Sharp
             {
                 var unmanaged_result = new UnmanagedArray_double(
                     resultPtr, 
-                    dim1: 4, 
-                    dim2: 4);
+                    4, 
+                    4);
                 
                 using (var __1 = new ScopeTracer(nameof(GetSurfaceICPTransformation)))
                 {

@@ -1,10 +1,5 @@
 using System.Runtime.InteropServices;
 using prirotra.DotNet;
-using Rotation = geometry3Sharp.Quaternionf;
-using Position = geometry3Sharp.Vector3f;
-using ColorOrNormal = geometry3Sharp.Vector3f;
-using UV = geometry3Sharp.Vector2f;
-using Scale = geometry3Sharp.Vector3f;
      
 namespace prirotra.Mesh.Sharp
 {
@@ -19,7 +14,7 @@ namespace prirotra.Mesh.Sharp
         /// Check if triangle mesh is manifold as defined by vertices on a border and the remaining mesh
         /// </summary>
         /// <returns>true if the mesh parts around border vertices are manifold, false otherwise</returns>
-        public static unsafe bool TriangleMeshIsManifoldWithBorder(MeshHandle mesh)
+        public static unsafe bool TriangleMeshIsManifoldWithBorder(this MeshHandle mesh)
         {
             bool res;
             
@@ -38,7 +33,7 @@ namespace prirotra.Mesh.Sharp
         /// Check if triangle mesh is manifold
         /// </summary>
         /// <returns>true if manifold, false otherwise</returns>
-        public static unsafe bool TriangleMeshIsManifold(MeshHandle mesh)
+        public static unsafe bool TriangleMeshIsManifold(this MeshHandle mesh)
         {
             bool res;
             

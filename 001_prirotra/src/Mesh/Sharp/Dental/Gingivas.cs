@@ -1,10 +1,5 @@
 using System.Runtime.InteropServices;
 using prirotra.DotNet;
-using Rotation = geometry3Sharp.Quaternionf;
-using Position = geometry3Sharp.Vector3f;
-using ColorOrNormal = geometry3Sharp.Vector3f;
-using UV = geometry3Sharp.Vector2f;
-using Scale = geometry3Sharp.Vector3f;
      
 namespace prirotra.Mesh.Sharp.Dental
 {

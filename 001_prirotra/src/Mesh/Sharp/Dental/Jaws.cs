@@ -69,7 +69,7 @@ namespace prirotra.Mesh.Sharp.Dental
 
         }
         [DllImport("at2meshdll.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern unsafe prirotra.Mesh.Sharp.Dental.Result JawFillUndercut(void* in_meshptr,
+        public static extern unsafe Result JawFillUndercut(void* in_meshptr,
         UnmanagedArray_int in_teeth_sel,
         UnmanagedArray_double in_undercut_direction,
         UnmanagedArray_double in_bottom_plane,

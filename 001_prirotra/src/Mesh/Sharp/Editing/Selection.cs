@@ -12,7 +12,7 @@ namespace prirotra.Mesh.Sharp.Editing
 	/// Managed wrappers over native selection operations on a triangle mesh. Each one converts a
 	/// vertex or triangle index selection into a new selection.
 	/// </summary>
-	public class Selection
+	public static class Selection
 	{
 		internal unsafe delegate Result SelectionTransformNativeFunction(
 	        void* mesh,
@@ -134,7 +134,7 @@ namespace prirotra.Mesh.Sharp.Editing
 		/// </summary>
 		unsafe public static int[]
 			TriangleMeshSelectionFaceToVertex(
-				MeshHandle   pMeshHandle,
+				this MeshHandle   pMeshHandle,
 				int[]  pInSelection
 			)
 		{
@@ -181,7 +181,7 @@ namespace prirotra.Mesh.Sharp.Editing
 			);
 
 		public unsafe static int[] TriangleMeshSelectionVertexToFaceStrict(
-				MeshHandle   pMeshHandle,
+				this MeshHandle   pMeshHandle,
 				int[]  pInSelection
 			)
 		{
@@ -203,7 +203,7 @@ namespace prirotra.Mesh.Sharp.Editing
 
 		public unsafe static int[]
 			TriangleMeshSelectionVertexToFace(
-				MeshHandle   pMeshHandle,
+				this MeshHandle   pMeshHandle,
 				int[]  pInSelection
 			)
 		{
@@ -270,7 +270,7 @@ namespace prirotra.Mesh.Sharp.Editing
 
 		public unsafe static int[]
 			TriangleMeshSelectVerticesInsideSelection(
-				MeshHandle mesh,
+				this MeshHandle mesh,
 				int[] selection)
 		{
             return CommonSelectionTransform(
@@ -331,7 +331,7 @@ namespace prirotra.Mesh.Sharp.Editing
 
 		public unsafe static int[]
 			TriangleMeshSelectionVertexDilate(
-				MeshHandle mesh,
+				this MeshHandle mesh,
 				int[] selection,
 				int iterations)
 		{

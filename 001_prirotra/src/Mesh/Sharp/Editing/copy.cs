@@ -16,7 +16,7 @@ namespace prirotra.Mesh.Sharp.Editing
         public static MeshHandle CopyTriangleMesh(MeshHandle mesh) => mesh.Copy();
 
         [Obsolete("use member method")]
-        public static unsafe MeshHandle CreateTriangleMeshFromFaceSelection(MeshHandle mesh, int[] faceSelection)
+        public static unsafe MeshHandle CreateTriangleMeshFromFaceSelection(this MeshHandle mesh, int[] faceSelection)
         {
             // retPtr stays null if the native side writes nothing, and it is then wrapped as is.
             void* retPtr = null;

@@ -18,7 +18,7 @@ namespace prirotra.Mesh.Sharp.Editing
         /// <summary>
         /// deletes faces from a mesh at a path in a prefilled graph which is the input to the path search
         /// </summary>
-        public static unsafe int[] TriangleMeshCutAlongPath(MeshHandle mesh, GraphHandle graph, int[] pathInGraph)
+        public static unsafe int[] TriangleMeshCutAlongPath(this MeshHandle mesh, GraphHandle graph, int[] pathInGraph)
         {
             UnmanagedArray_int managedPathnArray;
             // The tracer is named after the native entry point because this overload's managed

@@ -33,7 +33,7 @@ namespace prirotra.Mesh.Sharp.Editing
             try
             {
                 using (var t = new ScopeTracer())
-                    DeleteTriangleMeshArtifacts(pMeshHandle, pArtifactDefinition).ThrowIfError();
+                    DeleteTriangleMeshArtifacts((void*)pMeshHandle, pArtifactDefinition).ThrowIfError();
                 pMeshHandle.UpdateMemoryPressure();
             }
             catch (Exception e)

@@ -7,7 +7,7 @@ namespace prirotra.Mesh.Sharp.Editing
     //####Holes
 
     [Obsolete("use mesh (extension) methods")]
-    public class Holes
+    public static class Holes
     {
 
         [DllImport("at2meshdll.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -20,7 +20,7 @@ namespace prirotra.Mesh.Sharp.Editing
         /// <summary>
         /// positions are sent as xyz triples. The returned triangle ids come from the native call.
         /// </summary>
-        public static unsafe int[] TriangleMeshHalfHoleToFullHole(MeshHandle mesh, double[] positions)
+        public static unsafe int[] TriangleMeshHalfHoleToFullHole(this MeshHandle mesh, double[] positions)
         {
             UnmanagedArray_int ptr;
             using (var t = new ScopeTracer())
@@ -40,7 +40,7 @@ namespace prirotra.Mesh.Sharp.Editing
         /// Returns an empty array when the native call or the conversion fails, because the
         /// exception is traced and swallowed.
         /// </summary>
-        public static unsafe Component[] TriangleMeshDetectHoles(MeshHandle mesh)
+        public static unsafe Component[] TriangleMeshDetectHoles(this MeshHandle mesh)
         {
             var result = new Component[] { };
             try

@@ -12,7 +12,7 @@ namespace prirotra.Mesh.Sharp.Editing
         /// <summary>
         /// Returns the ids of self-intersecting triangles.
         /// </summary>
-        public static unsafe int[] TriangleMeshGetSelfIntersections(MeshHandle mesh)
+        public static unsafe int[] TriangleMeshGetSelfIntersections(this MeshHandle mesh)
         {
             UnmanagedArray_int t;
             using (var s = new ScopeTracer())

@@ -16,17 +16,17 @@ namespace prirotra.Mesh.Sharp.Editing
         public static unsafe void DeleteTriangleMeshDegenerateTriangles(MeshHandle mesh)
         {
             using (var t = new ScopeTracer())
-                DeleteTriangleMeshDegenerateTriangles(mesh).ThrowIfError();
+                DeleteTriangleMeshDegenerateTriangles((void*)mesh).ThrowIfError();
             mesh.UpdateMemoryPressure();
         }
 
 
         [DllImport("at2meshdll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern unsafe Result DeleteTriangleMeshExactDuplicateVertices(void* in_meshptr);
-        public static unsafe void DeleteTriangleMeshExactDuplicateVertices(MeshHandle mesh)
+        public static unsafe void DeleteTriangleMeshExactDuplicateVertices(this MeshHandle mesh)
         {
             using (var t = new ScopeTracer())
-                DeleteTriangleMeshExactDuplicateVertices(mesh).ThrowIfError();
+                DeleteTriangleMeshExactDuplicateVertices((void*)mesh).ThrowIfError();
             mesh.UpdateMemoryPressure();
         }
 
@@ -38,10 +38,10 @@ namespace prirotra.Mesh.Sharp.Editing
         /// <summary>
         /// eps is passed through unchanged as the native merge distance.
         /// </summary>
-        public static unsafe void DeleteTriangleMeshEpsilonDuplicateVertices(MeshHandle mesh, Double eps)
+        public static unsafe void DeleteTriangleMeshEpsilonDuplicateVertices(this MeshHandle mesh, Double eps = 0.00001)
         {
             using (var t = new ScopeTracer())
-                DeleteTriangleMeshEpsilonDuplicateVertices(mesh, eps).ThrowIfError();
+                DeleteTriangleMeshEpsilonDuplicateVertices((void*)mesh, eps).ThrowIfError();
             mesh.UpdateMemoryPressure();
         }
 
@@ -53,7 +53,7 @@ namespace prirotra.Mesh.Sharp.Editing
         public static unsafe void DeleteTriangleMeshDuplicateTriangles(MeshHandle p)
         {
             using (var t = new ScopeTracer())
-                DeleteTriangleMeshDuplicateTriangles(p).ThrowIfError();
+                DeleteTriangleMeshDuplicateTriangles((void*)p).ThrowIfError();
             p.UpdateMemoryPressure();
         }
     }

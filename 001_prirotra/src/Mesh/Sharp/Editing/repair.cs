@@ -17,7 +17,7 @@ namespace prirotra.Mesh.Sharp.Editing
         /// dilate defaults to 0. The excluded indices are passed to the native side as a flat
         /// array.
         /// </summary>
-        public static unsafe void TriangleMeshRemoveNonManifoldWithoutBorder(MeshHandle mesh, int[] excluded, int dilate = 0)
+        public static unsafe void TriangleMeshRemoveNonManifoldWithoutBorder(this MeshHandle mesh, int[] excluded, int dilate = 0)
         {
             using (var t = new ScopeTracer())
                 fixed (int* excludedPtr = excluded)
