@@ -7,7 +7,6 @@ using prirotra.DotNet;
 using prirotra.HelixSharpDx;
 using prirotra.Mesh.Sharp;
 using prirotra.MeshHelixSharpDx;
-using geometry3Sharp;
 using Ralvirix.EasyModel.Models.Operations;
 using SharpDX;
 using static prirotra.DotNet.Preconditions;

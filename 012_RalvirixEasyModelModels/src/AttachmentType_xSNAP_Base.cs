@@ -1,6 +1,5 @@
 using prirotra.DotNet;
 using HelixToolkit.Wpf.SharpDX;
-using g3 = geometry3Sharp;
 
 namespace Ralvirix.EasyModel.Models
 {

@@ -74,3 +74,53 @@ namespace prirotra.Tests
 		}
 	}
 }
+
+namespace prirotra.Tests
+{
+	using g3;
+	using prirotra.MeshGeometry3Sharp;
+
+	/// <summary>The geometry3Sharp side of the mesh layer (the library is the stand-in of stubs/geometry3Sharp).</summary>
+	public class MeshGeometry3SharpTests
+	{
+		[Fact]
+		public void MeshHandleToDMesh3AndBackKeepsVerticesAndTriangles()
+		{
+			using var cube = Mesh.Sharp.Mesh.CreateTriangleMesh(MeshTests.CUBE_POSITIONS, MeshTests.CUBE_INDICES);
+			DMesh3 g3Cube = cube.ToG3();
+			Assert.Equal(8, g3Cube.VertexCount);
+			Assert.Equal(12, g3Cube.TriangleCount);
+			using var back = g3Cube.ToPrirotra();
+			Assert.Equal(MeshTests.CUBE_POSITIONS, back.GetPositionsCopy());
+			Assert.Equal(MeshTests.CUBE_INDICES, back.GetIndicesCopy());
+		}
+
+		// as 015's CLOSED, which the jobs pass
+		private static readonly ManifoldDefinition CLOSED = new() { IsWithBoundary = false, BoundaryMaxDimThreshold = double.PositiveInfinity };
+
+		[Fact]
+		public void CleanManifoldClosesAnOpenBox()
+		{
+			using var open = Mesh.Sharp.Mesh.CreateTriangleMesh(MeshTests.CUBE_POSITIONS, MeshTests.CUBE_INDICES.Take(30).ToArray());
+			Assert.False(open.IsCleanManifold(CLOSED));
+			using var closed = open.Copy().ToCleanManifold(CLOSED);
+			Assert.True(closed.IsCleanManifold(CLOSED));
+			Assert.Empty(closed.TriangleMeshDetectHoles());
+		}
+
+		[Fact]
+		public void SplitEdgeRecursiveCutsAnEdgeIntoEqualPieces()
+		{
+			var mesh = new DMesh3();
+			mesh.AppendVertex(new Vector3d(0, 0, 0));
+			mesh.AppendVertex(new Vector3d(8, 0, 0));
+			mesh.AppendVertex(new Vector3d(0, 8, 0));
+			mesh.AppendTriangle(0, 1, 2);
+			mesh.SplitEdgeRecursive(mesh.FindEdge(0, 1), 3);
+			Assert.Equal(3 + 7, mesh.VertexCount);
+			Assert.Equal(1 + 7, mesh.TriangleCount);
+			mesh.SubdividePrioritized(2.5);
+			Assert.All(mesh.EdgeIndices(), e => Assert.True((mesh.GetVertex(mesh.GetEdgeV(e).a) - mesh.GetVertex(mesh.GetEdgeV(e).b)).Length <= 2.5));
+		}
+	}
+}
