@@ -31,6 +31,9 @@ namespace prirotra.HelixSharpDx
             set { SetProperty(ref _Closed, value); }
         }
 
+        /// <summary>Passed per tooth to the segmentation (JawBone); a stump sets it to 1.</summary>
+        public int NeedsPushOut { get; set; }
+
         public Vector3 Center
         {
             get

@@ -24,6 +24,9 @@ namespace prirotra.DotNet
 
 		public static IEnumerable<char> ReplaceNotToKeep(this IEnumerable<char> chars, Func<char, bool> keep, char replacement)
 			=> chars.Select(t => keep(t) ? t : replacement);
+
+		/// <summary>The items that are a T, as T; the others are skipped.</summary>
+		public static IEnumerable<T> CastSelect<T>(this System.Collections.IEnumerable items) => items.OfType<T>();
 	}
 
 	public static class MathExtensions

@@ -18,5 +18,8 @@ namespace prirotra.DotNet
 				for (int column = 0; column < 4; column++)
 					yield return p[row, column];
 		}
+
+		/// <summary>Row by row (M11, M12, … M44), as the native mesh calls take a matrix.</summary>
+		public static double[] ToDoubleArray(this SharpDX.Matrix p) => System.Array.ConvertAll(p.ToArray(), t => (double)t);
 	}
 }

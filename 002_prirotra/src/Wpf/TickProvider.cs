@@ -16,6 +16,9 @@ namespace prirotra.Wpf
         public static readonly TimeSpan INTERVAL_33_MS = TimeSpan.FromMilliseconds(33);
         public static readonly TimeSpan INTERVAL_16_MS = TimeSpan.FromMilliseconds(16);
 
+        /// <summary>The shared instance, the same as SingletonBase&lt;TickProvider&gt;.Instance.</summary>
+        public static TickProvider Instance => prirotra.DotNet.SingletonBase<TickProvider>.Instance;
+
         /// <summary>
         /// Keyed by tick count, so equal intervals always land on the same timer.
         /// </summary>

@@ -22,6 +22,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using CullMode = SharpDX.Direct3D11.CullMode;
+using DiffuseMaterial = HelixToolkit.Wpf.SharpDX.DiffuseMaterial;
+using Material = HelixToolkit.Wpf.SharpDX.Material;
 using MatrixTransform3D = System.Windows.Media.Media3D.MatrixTransform3D;
 
 namespace prirotra.HelixSharpDx.Wpf

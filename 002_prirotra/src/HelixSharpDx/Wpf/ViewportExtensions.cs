@@ -20,6 +20,21 @@ namespace prirotra.HelixSharpDx.Wpf
         }
 
         /// <summary>
+        /// The object rotation that turns the current view into the look-down view: the look
+        /// direction goes to Down and the up direction to ForwardRH, the view that
+        /// SetViewLookDownByCompensationPose sets for a pose with this rotation.
+        /// </summary>
+        public static SharpDX.Quaternion ObjectRotationLookDown(this HelixToolkit.Wpf.SharpDX.Camera camera)
+        {
+            var look = SharpDX.Vector3.Normalize(camera.CameraInternal.LookDirection);
+            var right = SharpDX.Vector3.Normalize(SharpDX.Vector3.Cross(look, camera.CameraInternal.UpDirection));
+            var up = SharpDX.Vector3.Cross(right, look);
+            var toCamera = new SharpDX.Matrix(right.X, up.X, look.X, 0, right.Y, up.Y, look.Y, 0, right.Z, up.Z, look.Z, 0, 0, 0, 0, 1);
+            var toLookDown = new SharpDX.Matrix(1, 0, 0, 0, 0, 0, -1, 0, 0, -1, 0, 0, 0, 0, 0, 1);
+            return SharpDX.Quaternion.RotationMatrix(toCamera * toLookDown);
+        }
+
+        /// <summary>
         /// pFallback is the start value, and it is also the result when the node has no meshes with
         /// geometry.
         /// </summary>

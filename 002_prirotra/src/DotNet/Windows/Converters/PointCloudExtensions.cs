@@ -5,7 +5,6 @@
  * into a displayable color.
  */
 using System;
-using prirotra.PluginPointCloud;
 using HelixToolkit.SharpDX.Core;
 using SharpDX;
 
