@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using prirotra.DotNet;
-using Ralvirix.Environment.Operations;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;

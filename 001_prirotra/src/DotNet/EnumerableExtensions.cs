@@ -25,6 +25,9 @@ namespace prirotra.DotNet
 		public static IEnumerable<char> ReplaceNotToKeep(this IEnumerable<char> chars, Func<char, bool> keep, char replacement)
 			=> chars.Select(t => keep(t) ? t : replacement);
 
+		/// <summary>Each item mapped through the function, in order.</summary>
+		public static IEnumerable<TResult> Transform<T, TResult>(this IEnumerable<T> items, Func<T, TResult> map) => items.Select(map);
+
 		/// <summary>The items that are a T, as T; the others are skipped.</summary>
 		public static IEnumerable<T> CastSelect<T>(this System.Collections.IEnumerable items) => items.OfType<T>();
 	}

@@ -10,7 +10,6 @@ using Prism.Regions;
 using Prism.Services.Dialogs;
 using Ralvirix.EasyModel.Models;
 using Ralvirix.EasyModel.Services;
-using Ralvirix.Environment.Exceptions;
 using Ralvirix.Environment.Mvvm;
 using Ralvirix.Environment.Services;
 using Ralvirix.Models;

@@ -29,7 +29,7 @@ namespace Ralvirix.Environment.Events
 
     public enum ePointer3DAction
     {
-        HOVER, PRESS, MOVE, RELEASE
+        Move, StartDrag, Drag, EndDrag
     }
     public class Pointer3DEventArgs
     {
