@@ -22,6 +22,13 @@ namespace prirotra.DotNet
 		public static IEnumerable<char> RemoveDictionaryKeys(this IEnumerable<char> chars, IDictionary<char, string> keys)
 			=> chars.Where(t => !keys.ContainsKey(t));
 
+		/// <summary>Drops control and format characters (zero-width, direction marks) but keeps tabs and line breaks.</summary>
+		public static IEnumerable<char> RemoveInvisible(this IEnumerable<char> chars)
+			=> chars.Where(t => t == '\t' || t == '\n' || t == '\r' || (!char.IsControl(t) && System.Globalization.CharUnicodeInfo.GetUnicodeCategory(t) != System.Globalization.UnicodeCategory.Format));
+
+		public static IEnumerable<char> RemoveSurrogatesAndPrivateUse(this IEnumerable<char> chars)
+			=> chars.Where(t => !char.IsSurrogate(t) && System.Globalization.CharUnicodeInfo.GetUnicodeCategory(t) != System.Globalization.UnicodeCategory.PrivateUse);
+
 		public static IEnumerable<char> ReplaceNotToKeep(this IEnumerable<char> chars, Func<char, bool> keep, char replacement)
 			=> chars.Select(t => keep(t) ? t : replacement);
 

@@ -4,13 +4,13 @@ using System.Linq;
 
 namespace prirotra.DotNet
 {
-    public class PathExtensions
+    public static class PathExtensions
     {
         /// <summary>
         /// Compares the path's extension to each listed extension with a dot prepended, ignoring
         /// case, so listed extensions are stored without a dot.
         /// </summary>
-        public static bool Is(string path, FileFormat format)
+        public static bool Is(this string path, FileFormat format)
         {
             if (path == null) throw new ArgumentNullException(nameof(path));
 

@@ -55,7 +55,7 @@ namespace Ralvirix.Models.Operations
                 {
 
                     var p = m.Vertices[i];
-                    m.Vertices[i] = new Assimp.Vector3D(p.X, p.Z, -p.Y);
+                    m.Vertices[i] = new System.Numerics.Vector3(p.X, p.Z, -p.Y);
                 }
             }
         }
@@ -119,9 +119,9 @@ namespace Ralvirix.Models.Operations
             ErrorHandling.Require(p.HasVertices, "Assimp mesh has vertices");
             ErrorHandling.Require(p.HasFaces, "Assimp mesh has faces");
             // Assumes triangulated faces, which the importer's Triangulate step provides.
-            return Mesh.CreateTriangleMesh(p.Vertices.Flatten().ToDoubleArray(), p.GetIndices());
+            return Mesh.CreateTriangleMesh(p.Vertices.Flatten().ToDoubleArray(), p.GetIndices().ToArray());
         }
-        public static IEnumerable<float> Flatten(this List<Assimp.Vector3D> p)
+        public static IEnumerable<float> Flatten(this List<System.Numerics.Vector3> p)
         {
             foreach (var v in p)
             {
@@ -277,7 +277,7 @@ namespace Ralvirix.Models.Operations
         }
 
         [Obsolete]
-        public static void Export(this MeshGeometry3D pGeometry, Ralvirix.Environment.FileMeta pTarget, string exportFormatId =
+        public static void Export(this MeshGeometry3D pGeometry, FileMeta pTarget, string exportFormatId =
                   "stlb")
         {
             try
@@ -502,9 +502,9 @@ namespace Ralvirix.Models.Operations
             return vRes;
         }
 
-        static void HelixVectorsToAssimpVectors(List<Assimp.Vector3D> pOut, Vector3Collection p)
+        static void HelixVectorsToAssimpVectors(List<System.Numerics.Vector3> pOut, Vector3Collection p)
         {
-            Assimp.Vector3D item = default;
+            System.Numerics.Vector3 item = default;
             for (int i = 0; i < p.Count; i++)
             {
                 item.X = p[i].X;
@@ -569,7 +569,7 @@ namespace Ralvirix.Models.Operations
                 {
                     // Only the first colour channel is used. Values are clamped to the range 0 to
                     // 1.
-                    colors.AddRange(m.VertexColorChannels[0].Select(t => Color4.Clamp(new Color4(t.R, t.G, t.B, t.A), Color4.Black, Color4.White)));
+                    colors.AddRange(m.VertexColorChannels[0].Select(t => Color4.Clamp(new Color4(t.X, t.Y, t.Z, t.W), Color4.Black, Color4.White)));
                 }
             }
 
@@ -592,7 +592,7 @@ namespace Ralvirix.Models.Operations
         }
 
         [Obsolete]
-        static Vector3Collection AssimpVectorsToHelixVectors(List<Assimp.Vector3D> p)
+        static Vector3Collection AssimpVectorsToHelixVectors(List<System.Numerics.Vector3> p)
         {
             var res = new Vector3Collection(p.Count);
             // The collection is resized first so that the indexed writes below have slots to fill.
@@ -614,7 +614,7 @@ namespace Ralvirix.Models.Operations
         public static void SetupLogging()
         {
             // disable Assimp verbose logging.
-            var vStream = new LogStream(pCallback: delegate (string pMessage, string pUserData)
+            var vStream = new LogStream(callback: delegate (string pMessage, string pUserData)
             {
                 Trace.TraceInformation($"ASSETS: {pMessage}");
             });
