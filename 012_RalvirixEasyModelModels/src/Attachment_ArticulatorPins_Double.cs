@@ -38,7 +38,7 @@ namespace Ralvirix.EasyModel.Models
             {
                 // The holder radius is half the base width, and the overlap length is measured
                 // after pose and radius are set, because the rays depend on both.
-                z.Radius = BaseWidth * 0.5f;
+                z.Radius = (float)BaseWidth * 0.5f;
                 z.PoseLocal = identityPose + InJaw.Bones[z.JawBoneTypeId].BasePose;
                 z.Length = DetermineLengthForFullOverlap(z);
                 var mat = z.PoseLocal.ToMatrix();
@@ -51,7 +51,7 @@ namespace Ralvirix.EasyModel.Models
                 var z = Pins[i];
                 // Pins 0 and 1 sit on +X and pins 2 and 3 on -X, each half the spacing plus 2.5
                 // from centre; with spacing 2.5 that is ±3.75.
-                z.PoseLocal = identityPose + InJaw.Bones[z.JawBoneTypeId].BasePose + new SharpDxPose(Vector3.UnitX * (i < 2 ? 1 : -1) * (PinsSpacing * 0.5f + 2.5f), Quaternion.Identity);
+                z.PoseLocal = identityPose + InJaw.Bones[z.JawBoneTypeId].BasePose + new SharpDxPose(Vector3.UnitX * (i < 2 ? 1 : -1) * ((float)PinsSpacing * 0.5f + 2.5f), Quaternion.Identity);
                 var mat = z.PoseLocal.ToMatrix();
                 builder.Append(z.Physical.Geometry.Positions.Transform(v => (Vector3) Vector3.Transform(v, mat)).ToList(),
                     z.Physical.Geometry.Indices);

@@ -117,7 +117,7 @@ namespace Ralvirix.EasyModel.Models
             foreach (var z in Holders)
             {
                 var jb = InJaw.Bones[z.JawBoneTypeId];
-                z.Radius = BaseWidth * 0.5f;
+                z.Radius = (float)BaseWidth * 0.5f;
                 z.PoseLocal = identityPose + jb.BasePose;
                 // Ortho bones get a holder of length 0, so no overlap is measured for them.
                 z.Length = jb.IsOrtho ? 0 : DetermineLengthForFullOverlap(z);

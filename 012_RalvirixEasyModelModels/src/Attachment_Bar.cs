@@ -65,7 +65,7 @@ namespace Ralvirix.EasyModel.Models
                 var matrix = holder.PoseLocal.ToMatrix();
                 meshBuilder.Append
                 (
-                    holder.Physical.Geometry.Positions.Transform(v => Vector3.Transform(v, matrix)).ToList(),
+                    holder.Physical.Geometry.Positions.Transform(v => (Vector3) Vector3.Transform(v, matrix)).ToList(),
                     holder.Physical.Geometry.Indices
                 );
             }
@@ -81,7 +81,7 @@ namespace Ralvirix.EasyModel.Models
                 var matrix = pin.PoseLocal.ToMatrix();
                 meshBuilder.Append
                 (
-                    pin.Physical.Geometry.Positions.Transform(v => Vector3.Transform(v, matrix)).ToList(),
+                    pin.Physical.Geometry.Positions.Transform(v => (Vector3) Vector3.Transform(v, matrix)).ToList(),
                     pin.Physical.Geometry.Indices
                 );
             }

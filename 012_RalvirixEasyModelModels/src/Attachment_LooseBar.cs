@@ -1,4 +1,5 @@
 using prirotra.DotNet;
+using prirotra.Mesh.Sharp;
 using prirotra.HelixSharpDx;
 using HelixToolkit.SharpDX.Core;
 using SharpDX;
@@ -123,7 +124,7 @@ namespace Ralvirix.EasyModel.Models
             var matrix = holder.PoseLocal.ToMatrix();
             meshBuilder.Append
             (
-                holder.Physical.Geometry.Positions.Select(v => Vector3.Transform(v, matrix)).ToList(),
+                holder.Physical.Geometry.Positions.Select(v => (Vector3) Vector3.Transform(v, matrix)).ToList(),
                 holder.Physical.Geometry.Indices
             );
 

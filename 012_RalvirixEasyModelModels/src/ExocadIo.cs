@@ -78,7 +78,7 @@ namespace Ralvirix.EasyModel.Models
                 // between the two manufacturing coordinate conversions so the result lands in this
                 // program's frame.
                 var iResult = ManufacturingIndustryCoordinateSystem.FromPose + (iGeometry-toScanData) + typeCorrection; // global/exocad!!!
-                implant.PoseLocal = new SharpDxPose(iResult);
+                implant.PoseLocal = new SharpDxPose(iResult.ToMatrix().ToSharpDX());
             });
         }
         /// <summary>

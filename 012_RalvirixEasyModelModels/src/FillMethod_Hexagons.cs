@@ -32,7 +32,7 @@ namespace Ralvirix.EasyModel.Models
                 var indices = at2MeshHandle.GetIndicesCopy();
                 var normals = at2MeshHandle.GetNormalsCopy();
                 var sharpDxMeshBuilder = new MeshBuilder(false, false, false);
-                sharpDxMeshBuilder.Append(positions.ToSharpDxVectors().ToArray(), indices, normals.ToSharpDxVectors().ToArray(), null);
+                sharpDxMeshBuilder.Append(positions.Select(t => (float)t).ToSharpDxVectors().ToArray(), indices, normals.Select(t => (float)t).ToSharpDxVectors().ToArray(), null);
                 // Two linear subdivisions add vertices without changing the shape.
                 for (var i = 0; i < 2; i++)
                 {

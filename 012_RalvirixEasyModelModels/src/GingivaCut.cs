@@ -7,6 +7,7 @@ using Ralvirix.EasyModel.Models.Operations;
 using HelixToolkit.SharpDX.Core;
 using Ralvirix.Models;
 using Ralvirix.Models.Data;
+using Ralvirix.Environment.Models;
 using prirotra.Mesh.Sharp;
 using prirotra.HelixSharpDx;
 

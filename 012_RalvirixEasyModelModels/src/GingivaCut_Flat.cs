@@ -9,11 +9,10 @@ using prirotra.MeshHelixSharpDx;
 using g3;
 using prirotra.MeshGeometry3Sharp;
 using prirotra.DotNet;
-using prirotra.Mesh.Sharp.Morphs;
+using prirotra.HelixSharpDx;
 using static Ralvirix.Models.Data.CatalogueTexts;
 using prirotra.Mesh.Sharp.Dental;
 using prirotra.Mesh.Sharp.Editing;
-using Ralvirix.EasyModel.Models.TasksShared;
 
 namespace Ralvirix.EasyModel.Models
 {

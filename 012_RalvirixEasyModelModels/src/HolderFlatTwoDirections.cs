@@ -3,7 +3,6 @@ using System.Linq;
 using prirotra.Mesh.Sharp.Editing;
 using prirotra.MeshGeometry3Sharp;
 using g3;
-using Ralvirix.EasyModel.Models.TasksShared;
 
 namespace Ralvirix.EasyModel.Models
 {

@@ -7,7 +7,6 @@ using prirotra.MeshHelixSharpDx;
 using g3;
 using HelixToolkit.SharpDX.Core;
 using SharpDX;
-using Ralvirix.EasyModel.Models.TasksShared;
 
 namespace Ralvirix.EasyModel.Models
 {

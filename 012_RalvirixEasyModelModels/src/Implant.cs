@@ -344,19 +344,19 @@ namespace Ralvirix.EasyModel.Models
 			radius += (float)SocketWidth;
 			var offset = (float)SpacingSocketProtection;
 
-			_SocketProtectionCache = GeometryOperationHelpers.GenerateAt2Cylinder(height, radius, uvwNormalMapping: true);
+			_SocketProtectionCache = GeometryOperationHelpers.GenerateAt2Cylinder(height, radius, subdivideEvenly: true);
 			_SocketProtectionCache.Transform(SharpDX.Matrix.Translation(center).ToDoubleArray());
 
 			// Slightly larger than the protection cylinder on every side, so subtracting it fully
 			// encloses the cylinder.
-			_SocketProtectionAnalogueCache = GeometryOperationHelpers.GenerateAt2Cylinder(height + errorCompensation * 2, radius + errorCompensation, uvwNormalMapping: true);
+			_SocketProtectionAnalogueCache = GeometryOperationHelpers.GenerateAt2Cylinder(height + errorCompensation * 2, radius + errorCompensation, subdivideEvenly: true);
 			// Move one error compensation length below.
 			//  This is to intersection results not being thin walls.
 			_SocketProtectionAnalogueCache.Transform(SharpDX.Matrix.Translation(center + SharpDX.Vector3.Down * errorCompensation).ToDoubleArray());
 
 			// Grown by SpacingSocketProtection. With the default 0.05, height rises by 0.1 and
 			// radius by 0.05.
-			_SocketProtectionPotentialAnalogueCache = GeometryOperationHelpers.GenerateAt2Cylinder(height + offset * 2, radius + offset, uvwNormalMapping: true);
+			_SocketProtectionPotentialAnalogueCache = GeometryOperationHelpers.GenerateAt2Cylinder(height + offset * 2, radius + offset, subdivideEvenly: true);
 			// Move one offset length below.
 			_SocketProtectionPotentialAnalogueCache.Transform(SharpDX.Matrix.Translation(center + SharpDX.Vector3.Down * offset).ToDoubleArray());
 		}
@@ -394,7 +394,7 @@ namespace Ralvirix.EasyModel.Models
 			float radius = MathF.Max(vertical.Width, vertical.Depth) * 0.5f + 0.25f;
 			float height = 40;
 			var position = new SharpDX.Vector3(0, -height * 0.5f, 0);
-			var scanbodyCylinderMesh = GeometryOperationHelpers.GenerateAt2Cylinder(height, radius, uvwNormalMapping: true);
+			var scanbodyCylinderMesh = GeometryOperationHelpers.GenerateAt2Cylinder(height, radius, subdivideEvenly: true);
 			scanbodyCylinderMesh.Transform(SharpDX.Matrix.Translation(position).ToDoubleArray());
 			return scanbodyCylinderMesh;
 		}

@@ -6,8 +6,6 @@ using System.Numerics;
 using System.Runtime.Serialization;
 using prirotra.DotNet;
 using prirotra.HelixSharpDx;
-using Ralvirix.EasyModel.Environment;
-using prirotra.HelixSharpDx.Extensions;
 
 namespace Ralvirix.EasyModel.Models
 {
@@ -15,7 +13,7 @@ namespace Ralvirix.EasyModel.Models
   /// Represents one jaw with two bones, upper side and lower side, and one pose for both of them
   /// </summary>
   [DataContract]
-  public class Jaw : ModelBase, SharpDxIinPoseHierarchy, Environment.IAffectedByPreferences
+  public class Jaw : ModelBase, SharpDxIinPoseHierarchy, IAffectedByPreferences
   {
 
     /// <summary>
@@ -198,6 +196,9 @@ namespace Ralvirix.EasyModel.Models
       // Type ids and the pose parent of each bone are restored here so that both bones follow this
       // jaw's pose again.
       InitBones();
+      // The modifiers are posed on their bones again, as AddToothSpotModifier does.
+      foreach (var t in _Modifier.Where(t => t.JawBoneTypeId >= 0))
+        t.PoseParent = Bones[t.JawBoneTypeId];
     }
   }
 }

@@ -20,7 +20,6 @@ using System.Numerics;
 using System.Runtime.Serialization;
 using SharpDX;
 
-using PointMapParameters = prirotra.HelixSharpDx.PointMapParameters;
 using Quaternion = SharpDX.Quaternion;
 using Vector3 = SharpDX.Vector3;
 
@@ -353,7 +352,7 @@ namespace Ralvirix.EasyModel.Models
 		        System.Numerics.Vector3 result = System.Numerics.Vector3.Zero;
                 // Runs on the application dispatcher, presumably because the ridge points must be
                 // read on the UI thread.
-                Abbreviations.AppDispatcher.Invoke(() =>
+                prirotra.Wpf.Abbreviations.AppDispatcher.Invoke(() =>
                 {
                     var l = JawRidge.FromLocalSpace(Ridge.GetPoint(0));
                     var c = JawRidge.FromLocalSpace(Ridge.GetPoint(1));

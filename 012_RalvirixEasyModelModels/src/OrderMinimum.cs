@@ -153,6 +153,8 @@ namespace Ralvirix.EasyModel.Models
 
 		protected virtual void OnFilePropChanged(object sender, PropertyChangedEventArgs e)
 		{
+			// A file's validation results are no change of the file (and come while validating).
+			if (e.PropertyName == nameof(Error) || e.PropertyName == "Item[]") return;
 			RaisePropertyChanged(nameof(FilesContent));
 		}
 

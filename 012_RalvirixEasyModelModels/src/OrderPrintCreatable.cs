@@ -395,7 +395,7 @@ namespace Ralvirix.EasyModel.Models
             GingivaCuts.CollectionChanged += GingivaCutsChanged;
 
             RegisterValidatableProperty(nameof(PrinterCategory), () => 
-                PrinterCategory != null || !IsPrinterSelectionEnabled);
+                BooleanValidation(PrinterCategory != null || !IsPrinterSelectionEnabled));
 
             OnDeserializedOrConstructed();
         }
@@ -429,7 +429,7 @@ namespace Ralvirix.EasyModel.Models
         {
             foreach (var i in EditJaw.Bones)
             {
-                i.Base.Subscribe(BaseChanged, deep: true);
+                i.Base.Subscribe(BaseChanged, false);
             }
         }
 

@@ -9,7 +9,8 @@ using prirotra.DotNet;
 using prirotra.HelixSharpDx;
 using prirotra.Mesh.Sharp;
 using prirotra.Mesh.Sharp.Dental;
-using prirotra.Models;
+using prirotra.MeshGeometry3Sharp;
+using prirotra.MeshHelixSharpDx;
 using prirotra.Wpf.Dental;
 using HelixToolkit.SharpDX.Core;
 using SharpDX;
@@ -752,7 +753,7 @@ namespace Ralvirix.EasyModel.Models
           Constants.IDENTITY_ARRAY,
           cleanedAnalogue,
           pose.ToDoubleArray(),
-          snapRadius: 1 / 128.0)
+          tolerance: 1 / 128.0)
       );
     }
     #region Lazy Getters

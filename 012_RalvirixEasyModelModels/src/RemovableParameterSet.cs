@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using Ralvirix.EasyModel.Models.Data;
 using System;
 using System.Collections.Specialized;
-using prirotra.DotNet.Attributes;
 using System.Diagnostics.CodeAnalysis;
 
 #nullable enable

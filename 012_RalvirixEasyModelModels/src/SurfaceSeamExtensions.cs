@@ -4,7 +4,6 @@ using prirotra.HelixSharpDx;
 using Ralvirix.EasyModel.Models.Operations;
 using System.Collections.Generic;
 using System.Linq;
-using prirotra.DotNet.Attributes;
 using System;
 
 namespace Ralvirix.EasyModel.Models

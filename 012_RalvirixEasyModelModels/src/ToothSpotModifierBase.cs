@@ -14,6 +14,9 @@ namespace Ralvirix.EasyModel.Models
   {
     public IHasDentalModelMaterials? Materials { get; set; }
 
+    protected ToothSpotModifierBase() { }
+    protected ToothSpotModifierBase(ToothSpotModifierBase original) : base(original) { }
+
     private ToothSpot? _Spot;
     [DataMember(Name = "spot")]
     public ToothSpot? Spot { get => _Spot; set => SetProperty(ref _Spot, value, SpotChanged); }

@@ -46,7 +46,8 @@ namespace prirotra.DotNet
 		protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)
 			=> PropertyChanged?.Invoke(this, args);
 
-		public void Subscribe(PropertyChangedEventHandler handler, bool invokeInitial = true)
+		/// <param name="invokeInitial">Whether the handler is called at once, as if all properties had changed.</param>
+		public void Subscribe(PropertyChangedEventHandler handler, bool invokeInitial = false)
 			=> NotifyPropertyChangedExtensions.Subscribe(this, handler, invokeInitial);
 	}
 

@@ -2,12 +2,12 @@ using System;
 using System.Linq;
 using System.Numerics;
 
-using prirotra.dotnet_math;
 using g3;
 using HelixToolkit.SharpDX.Core;
 using Matrix = SharpDX.Matrix;
 using Quaternion = SharpDX.Quaternion;
 using Vector3 = SharpDX.Vector3;
+using BoundingBox = SharpDX.BoundingBox;
 
 using static System.Math;
 using static System.MathF;
@@ -19,7 +19,6 @@ using prirotra.Mesh.Sharp.Editing;
 using static prirotra.HelixSharpDx.SharpDxQuaternionExtensions;
 using static prirotra.MeshGeometry3Sharp.DMesh3RemeshExtensions;
 using static prirotra.MeshHelixSharpDx.MeshExtensions;
-using static prirotra.MeshHelixSharpDx.MeshExtensions.Editing;
 using static prirotra.Mesh.Sharp.MeshExtensions;
 
 using AABB=g3.AxisAlignedBox3d;

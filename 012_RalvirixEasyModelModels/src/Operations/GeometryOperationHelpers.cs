@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using System.Threading;
-using prirotra.dotnet_math;
 using prirotra.DotNet;
 using prirotra.HelixSharpDx;
 using prirotra.Mesh.Sharp;
@@ -20,7 +19,6 @@ using static System.Math;
 using static System.MathF;
 using static prirotra.HelixSharpDx.SharpDxQuaternionExtensions;
 using static prirotra.MeshGeometry3Sharp.DMesh3RemeshExtensions;
-using static prirotra.MeshHelixSharpDx.MeshExtensions.Editing;
 using static prirotra.Mesh.Sharp.MeshExtensions;
 using AABB=g3.AxisAlignedBox3d;
 
@@ -157,7 +155,7 @@ namespace Ralvirix.EasyModel.Models.Operations {
 		ErrorHandling.Require(source,"content set");
 		
 		// Sampling runs before projection and conversion so the later steps see the denser seam.
-		SurfaceSeam seamSampled = seam.SampleHermiteCubic(tessellationFactor: 0.25f,swapSide:true); 
+		SurfaceSeam seamSampled = seam.SampleHermiteCubic(0.25f,true); 
 		cancel.ThrowIfCancellationRequested();
 		
 		SurfaceSeam projectedSeam = seamSampled.Project(projectionTarget);
@@ -383,7 +381,7 @@ namespace Ralvirix.EasyModel.Models.Operations {
 		ErrorHandling.Require(seam.Closed,"seam closed");
 		ErrorHandling.Require(source,"content set");
 			
-		SurfaceSeam sampled = seam.SampleHermiteCubic(tessellationFactor:0.5f, swapSide:true);
+		SurfaceSeam sampled = seam.SampleHermiteCubic(0.5f, true);
 		SurfaceSeam sampled2 = sampled.SampleAndSnap(surfaceGraph);
 		
 		cancel.ThrowIfCancellationRequested();
