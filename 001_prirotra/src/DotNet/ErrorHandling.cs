@@ -13,7 +13,7 @@ namespace prirotra.DotNet
 		public enum eLogVerbosity { LOW, HIGH }
 
 		public static void Require([DoesNotReturnIf(false)] bool condition, string conditionAsText) => Preconditions.Require(condition, conditionAsText);
-		public static void Require([NotNull] object obj, string objAsText) => Preconditions.Require(obj, objAsText);
+		public static void Require([NotNull] this object obj, string objAsText) => Preconditions.Require(obj, objAsText);
 
 		/// <summary>
 		/// Traces a caught exception as an error. With low verbosity only its message is traced,

@@ -27,7 +27,7 @@ namespace prirotra.DotNet
 
         protected float _StepsDone = 0;
 
-        public ProgressReporter(IProgress<ProgressUpdate> callback, float steps)
+        public ProgressReporter(IProgress<ProgressUpdate> callback, float steps = 1)
         {
             _Callback = callback;
             Steps = steps;

@@ -21,5 +21,41 @@ namespace Ralvirix.Environment.Properties {
                 return ((int)(this["ForUserGroupId"]));
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://update.example/")]
+        public string UpdateServer {
+            get {
+                return ((string)(this["UpdateServer"]));
+            }
+            set {
+                this["UpdateServer"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://uploadfileappprod.example/")]
+        public string UploadServer {
+            get {
+                return ((string)(this["UploadServer"]));
+            }
+            set {
+                this["UploadServer"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://uploadfileapp.example/")]
+        public string UploadServerBeta {
+            get {
+                return ((string)(this["UploadServerBeta"]));
+            }
+            set {
+                this["UploadServerBeta"] = value;
+            }
+        }
     }
 }

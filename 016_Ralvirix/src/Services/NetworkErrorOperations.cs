@@ -58,6 +58,18 @@ namespace Ralvirix.Services
             response.EnsureSuccessStatusCode();
         }
 
+        /// <summary>
+        /// Returns on success; otherwise traces the details of the answer and throws them.
+        /// </summary>
+        public static async System.Threading.Tasks.Task HandleCommon(this HttpResponseMessage response)
+        {
+            if (response.IsSuccessStatusCode)
+                return;
+            var message = $"Statuscode: {response.StatusCode}\n\nAntwort des Servers:\n{await response.Content.ReadAsStringAsync()}";
+            ErrorHandling.MessageError(message);
+            throw new HttpRequestException(message, null, response.StatusCode);
+        }
+
         public static string ToDetailedMessage(this HttpResponseMessage response)
         {
             // Blocks on the response body. On a thread with a synchronization context that the

@@ -61,7 +61,7 @@ namespace Ralvirix.Services
 			{
 				try
 				{
-					progress?.Report(new ProgressUpdate(OperationState.Running) { Tag = _SelfUpdate.TargetVersion });
+					progress?.Report(new ProgressUpdate(OperationState.RUNNING) { Tag = _SelfUpdate.TargetVersion });
 				}
 				catch (Exception e)
 				{
@@ -76,7 +76,7 @@ namespace Ralvirix.Services
 				catch (Exception e)
 				{
 					e.TraceErrorException();
-					progress?.Report(new ProgressUpdate(OperationState.Failed) { StateDescription = prirotra.DotNet.Resources.SelfUpdate_Fail });
+					progress?.Report(new ProgressUpdate(OperationState.ERROR) { StateDescription = prirotra.DotNet.Resources.SelfUpdate_Fail });
 				}
 				
 			}

@@ -45,13 +45,7 @@ namespace Ralvirix.Services
 		/// </summary>
 		public static Uri UriFromFtpPath(string p)
 		{
-			var uriBuilder = new UriBuilder
-			{
-				Scheme = "https",
-				Host = "update.example",
-				Path = p
-			};
-			return uriBuilder.Uri;
+			return new Uri(new Uri(Environment.Properties.Settings.Default.UpdateServer), p);
 		}
 
 		public UpdateService()
@@ -75,7 +69,7 @@ namespace Ralvirix.Services
 			// starts.
 			var timeout = _Http.Timeout * 2;
 			// This constructor starts the timer at once; the first poll comes after one interval.
-			_PollTimer = new DispatcherTimer(timeout, DispatcherPriority.Background, OnPoll, Abbreviations.AppDispatcher);
+			_PollTimer = new DispatcherTimer(timeout, DispatcherPriority.Background, OnPoll, prirotra.Wpf.Abbreviations.AppDispatcher);
 		}
 
 		protected void OnPoll(object sender, EventArgs e)
