@@ -15,6 +15,7 @@ namespace Ralvirix.EasyModel.Services
     public interface IOutboxService
     {
         Task SendOrderAsync(OrderMinimum order, IEnumerable<TargetFile> targetFiles, IProgress<ProgressUpdate> progress);
+        Task SendOrderWithFilesAsync(OrderMinimum order, IProgress<ProgressUpdate> progress);
         Task<OrderInNavision> CalcOrderAsync(OrderMinimum p, CancellationToken cancellationToken);
     }
 }

@@ -6,10 +6,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Ralvirix.EasyModel.Models;
 using prirotra.DotNet;
-using Ralvirix.Models.Users;
 using Ralvirix.Environment;
 using Ralvirix.EasyModel.Localization;
-using Ralvirix.EasyModel.Models.Users;
 using System.Diagnostics;
 
 namespace Ralvirix.EasyModel.Services
@@ -58,7 +56,7 @@ namespace Ralvirix.EasyModel.Services
                 }
             };
 
-            eventAggregator.GetEvent<Events.ObliterateConfidentialData>().Subscribe(OnObliterateConfidentialData);
+            eventAggregator.GetEvent<Ralvirix.Environment.Events.ObliterateConfidentialData>().Subscribe(OnObliterateConfidentialData);
 
             eventAggregator.GetEvent<CreateSnapshotEvent>().Subscribe(OnCreateSnapshot);
             eventAggregator.GetEvent<RestoreFromSnapshotEvent>().Subscribe(OnRestoreFromSnapshot);

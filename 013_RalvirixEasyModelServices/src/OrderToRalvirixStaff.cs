@@ -1,5 +1,5 @@
 using prirotra.DotNet;
-using prirotra.DotNet.Abbreviations;
+using static prirotra.DotNet.Abbreviations;
 using Ralvirix.EasyModel.Localization;
 using Ralvirix.EasyModel.Models;
 using Ralvirix.Environment.Models;

@@ -41,7 +41,33 @@ namespace Ralvirix.EasyModel.Services
 			_SerializationService = serializationService;
 		}
 
+		/// <summary>
+		/// The order counts as being sent while this runs, and as sent once its sales order is
+		/// placed.
+		/// </summary>
 		public async Task SendOrderAsync(OrderMinimum order, IEnumerable<TargetFile> targetFiles, IProgress<prirotra.DotNet.ProgressUpdate> progress)
+		{
+			order.IsBeingSent = true;
+			try
+			{
+				await UploadAndPlaceOrderAsync(order, targetFiles, progress);
+			}
+			finally
+			{
+				order.IsBeingSent = false;
+			}
+			order.IsSent = true;
+		}
+
+		/// <summary>
+		/// Sends the order's own files (those on disk).
+		/// </summary>
+		public Task SendOrderWithFilesAsync(OrderMinimum order, IProgress<prirotra.DotNet.ProgressUpdate> progress)
+		{
+			return SendOrderAsync(order, order.Files.Where(t => !t.IsVirtualOnly).Select(t => new TargetFileFromMetaFile(t)), progress);
+		}
+
+		protected async Task UploadAndPlaceOrderAsync(OrderMinimum order, IEnumerable<TargetFile> targetFiles, IProgress<prirotra.DotNet.ProgressUpdate> progress)
 		{
 			order.SentTime = DateTime.Now;
 
@@ -243,7 +269,7 @@ namespace Ralvirix.EasyModel.Services
 		public async Task<OrderInNavision> CalcOrderAsync(OrderMinimum p, CancellationToken cancellationToken)
 		{
 			var result = await _RalvirixWebService.PerformCommonSoapRequestAsync<OrderInNavision>(
-					"https://orders.example:11443/" + OrderSystemPart + "/InboundCalcOrderIISWebService.svc",
+					new Uri(new Uri(Environment.Properties.Settings.Default.OrderServer), OrderSystemPart + "/InboundCalcOrderIISWebService.svc").AbsoluteUri,
 					GenerateOrderRequestContent(p, ORDER_REQUEST_ACTION_CALC, _UserService.AuthenticationInfo!.CustomerNumber!),
 					"<inboundCalcSalesOrder>",
 					"</inboundCalcSalesOrder>",
@@ -267,7 +293,7 @@ namespace Ralvirix.EasyModel.Services
 
 			var content = GenerateOrderRequestContent(p, ORDER_REQUEST_ACTION_CREATE, _UserService.AuthenticationInfo!.CustomerNumber!);
 			Trace.TraceInformation("Request content:\n" + content);
-			using var response = await _RalvirixWebService.PerformRequestAsync("https://orders.example:11443/" + OrderSystemPart + "/InboundCreateOrderIISWebService.svc",
+			using var response = await _RalvirixWebService.PerformRequestAsync(new Uri(new Uri(Environment.Properties.Settings.Default.OrderServer), OrderSystemPart + "/InboundCreateOrderIISWebService.svc").AbsoluteUri,
 				content, CancellationToken.None);
 			await response.HandleCommon();
 		}

@@ -81,7 +81,7 @@ namespace Ralvirix.EasyModel.Services
             OutboxService.ReplaceToken(ref tString, "{CustomerNumber}", customerNumber);
 
             var result = await _RalvirixWebService.PerformCommonSoapRequestAsync<ShippingAddressesResponse>(
-                "https://api.company.example:11443/" + Data.UserGroup.OrderSystemPart + "/OutboundCustShipToAddressIISWebService.svc",
+                new Uri(new Uri(Environment.Properties.Settings.Default.CustomerServer), Ralvirix.Environment.Data.UserGroup.OrderSystemPart + "/OutboundCustShipToAddressIISWebService.svc").AbsoluteUri,
                 tString,
                 "<GetShipToAddressesResponse xmlns=\"http://tempuri.org/OutboundCustShipToAddressIISWebService/\">",
                 "</GetShipToAddressesResponse>",
@@ -222,12 +222,12 @@ namespace Ralvirix.EasyModel.Services
                 tRequestString = tRequestString.Replace("{CustomerNumber}", pCustomerNumber);
                 tRequestString = tRequestString.Replace("{InvoiceNumber}", pInvoiceNumber);
 
-                var systemPart = Data.UserGroup.OrderSystemPart;
+                var systemPart = Ralvirix.Environment.Data.UserGroup.OrderSystemPart;
 
                 Trace.TraceInformation("creating customer check request");
 
                 var request = _RalvirixWebService.CreateRequest(
-                    "https://api.company.example:11443/" + systemPart + "/InboundCheckCustDDLIISWebService.svc", tRequestString);
+                    new Uri(new Uri(Environment.Properties.Settings.Default.CustomerServer), systemPart + "/InboundCheckCustDDLIISWebService.svc").AbsoluteUri, tRequestString);
 
                 var response = await _RalvirixWebService.GetResponseAsync(request);
 

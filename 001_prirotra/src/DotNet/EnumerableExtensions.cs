@@ -29,6 +29,29 @@ namespace prirotra.DotNet
 		public static IEnumerable<char> RemoveSurrogatesAndPrivateUse(this IEnumerable<char> chars)
 			=> chars.Where(t => !char.IsSurrogate(t) && System.Globalization.CharUnicodeInfo.GetUnicodeCategory(t) != System.Globalization.UnicodeCategory.PrivateUse);
 
+		/// <summary>The replacement for a null string.</summary>
+		public static string ReplaceNull(this string text, string replacement) => text ?? replacement;
+
+		/// <summary>Breaks lines longer than maxLength at the last space before it, else hard at maxLength.</summary>
+		public static string LimitLineLengthBreak(this string text, int maxLength)
+		{
+			var result = new StringBuilder();
+			foreach (var line in (text ?? "").Split('\n'))
+			{
+				var rest = line;
+				while (rest.Length > maxLength)
+				{
+					int cut = rest.LastIndexOf(' ', maxLength);
+					if (cut <= 0)
+						cut = maxLength;
+					result.Append(rest, 0, cut).Append('\n');
+					rest = rest.Substring(cut).TrimStart(' ');
+				}
+				result.Append(rest).Append('\n');
+			}
+			return result.ToString(0, result.Length - 1);
+		}
+
 		public static IEnumerable<char> ReplaceNotToKeep(this IEnumerable<char> chars, Func<char, bool> keep, char replacement)
 			=> chars.Select(t => keep(t) ? t : replacement);
 

@@ -26,7 +26,7 @@ namespace prirotra.DotNet
         /// Apply a transformation function to the file name without extension.
         /// Used e.g. to access the "1" component of "file.a1.fbx" via "file.a2.fbx" and keep the same extension.
         /// </summary>
-        public static string ChangeFileNameWithoutExtension(string path, Func<string, string> fileNameChange)
+        public static string ChangeFileNameWithoutExtension(this string path, Func<string, string> fileNameChange)
         {
             // Splits off the directory and extension so only the bare file name goes through the
             // transform, and then puts them back on.
@@ -47,7 +47,7 @@ namespace prirotra.DotNet
             Path.GetFullPath(a) == Path.GetFullPath(b);
 
         [Obsolete("needs fixing")]
-        public static bool IsInsideOrSame(string test, string container) => 
+        public static bool IsInsideOrSame(this string test, string container) => 
             Path.GetFullPath(test).StartsWith(Path.GetFullPath(container));
     }
 }

@@ -16,6 +16,9 @@ namespace prirotra.DotNet
 
         protected IDictionary<object, string> _DataToAddress = new Dictionary<object, string>();
 
+        /// <summary>The program's one table, the same as SingletonBase&lt;PersistentPageTable&gt;.Instance.</summary>
+        public static PersistentPageTable Instance => SingletonBase<PersistentPageTable>.Instance;
+
 
         public void Establish<T>(string pAddress, T pData)
         {

@@ -177,7 +177,7 @@ namespace prirotra.DotNet
 			return PackUri(System.Reflection.Assembly.GetCallingAssembly().GetName().Name, pathToFile);
 		}
 
-		static public System.Diagnostics.Process OpenInExplorer(string path, bool askHow = false)
+		static public System.Diagnostics.Process OpenInExplorer(this string path, bool askHow = false)
 		{
 			// Quotes are removed from the path so it cannot break out of the single quoted
 			// argument.

@@ -57,5 +57,29 @@ namespace Ralvirix.Environment.Properties {
                 this["UploadServerBeta"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.company.example:11443/")]
+        public string CustomerServer {
+            get {
+                return ((string)(this["CustomerServer"]));
+            }
+            set {
+                this["CustomerServer"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://orders.example:11443/")]
+        public string OrderServer {
+            get {
+                return ((string)(this["OrderServer"]));
+            }
+            set {
+                this["OrderServer"] = value;
+            }
+        }
     }
 }
