@@ -19,7 +19,7 @@ namespace Ralvirix.Tests
 		/// A jaw as its deserialization leaves it, built without the constructors: they make each
 		/// bone's ridge curve, a WPF geometry that cannot be made here.
 		/// </summary>
-		private static Jaw NewJaw()
+		internal static Jaw NewJaw()
 		{
 			var jaw = (Jaw)RuntimeHelpers.GetUninitializedObject(typeof(Jaw));
 			typeof(Jaw).GetField("_Modifier", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(jaw, new ObservableCollection<ToothSpotModifierBase>());

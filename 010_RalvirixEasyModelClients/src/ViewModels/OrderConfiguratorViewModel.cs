@@ -119,7 +119,9 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 			}
 		}
 
-		public IEnumerable<ModelShape> ModelShapes => Catalogue.ModelShapes;
+		// Orthodontist shapes only for orders not designed here.
+		public IEnumerable<ModelShape> ModelShapes => ConfiguredOrder?.Type?.IsDesignedHere == false
+			? Catalogue.ModelShapes : Catalogue.ModelShapes.Where(t => !t.IsOrthodontist);
 
 		private Preferences _Preferences;
 
@@ -354,6 +356,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 		protected override void OnNavigatedToSafe(NavigationContext navigationContext)
 		{
 			base.OnNavigatedToSafe(navigationContext);
+			navigationContext.Parameters.Add("Options", ConfiguredOrder.SupportedScanTypes);
 			_RegionManager.RequestNavigate("FilesConfiguratorRegion", "FilesView", navigationContext.Parameters);
 			_Maxilla = ConfiguredOrder.EditJaw.Bones[0];
 
@@ -443,6 +446,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 				// One-click needs both an in-house design and the DentalCockpit licence.
 				IsOneClickEnabled = AboutToDesignHere && WupiCached.CheckLicense(LicenseType.DentalCockpit);
 				UpdateIsPreviewAlignmentActive();
+				RaisePropertyChanged(nameof(ModelShapes));
 			}
 
 			if (e.PropertyName == nameof(ConfiguredOrder.IsMaxillaRotationSet))
@@ -468,7 +472,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 		{
 			// Both imports below receive this token after CancelReuse has run on it for the new
 			// request.
-			Abbreviations.CancelReuse(ref _PreviewCancellation);
+			prirotra.DotNet.Abbreviations.CancelReuse(ref _PreviewCancellation);
 			// Any file that is not a scan, including null, leaves an empty preview with loading
 			// turned off.
 			PreviewedMesh = null;
@@ -487,7 +491,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 				try
 				{
 					// If the phong break fails, the error is reported and the mesh is still shown.
-					lMesh.ApplyPhongBreak();
+					lMesh.ApplyPhongBreak(0.8f);
 				}
 				catch (Exception lEx)
 				{
@@ -506,7 +510,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 						var lColorCloud
 							= await PolyhedronExchange.ImportColoredPointsAsync(lScan, _PreviewCancellation.Token);
 						lColorCloud.UpdateOctree(true);
-						PreviewedMesh.Paint(lColorCloud, lColor);
+						PreviewedMesh.Paint(lColorCloud, lColor, null, 0.01f);
 					}
 					catch (Exception lEx)
 					{

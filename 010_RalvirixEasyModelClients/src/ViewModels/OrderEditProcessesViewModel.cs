@@ -11,8 +11,6 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using prirotra.DotNet;
-using prirotra.DotNet.Components;
-using prirotra.DotNet.ExtraInfos;
 using prirotra.Wpf;
 using Prism.Commands;
 using Prism.Events;
@@ -83,7 +81,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 				// With no active process, Require throws and the exception goes to
 				// DealMessageInfo, so no stage changes.
 				ErrorHandling.Require(OrderEditingInfo.ActiveProcess, nameof(OrderEditingInfo.ActiveProcess));
-				OrderEditingInfo.ActiveProcess.Stage = OrderEditingProcessStage.Editing;
+				OrderEditingInfo.ActiveProcess.Stage = OrderEditProcess.STAGE_OVERVIEW;
 			}
 			catch (Exception ex) { ErrorHandling.DealMessageInfo(ex); }
 		}

@@ -332,7 +332,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 					Path.GetFullPath(_OrderPersistentSynchronizer.OrderFolderPath(p)),
 					Path.DirectorySeparatorChar);
 
-				Abbreviations.OpenInExplorer(path);
+				prirotra.DotNet.Abbreviations.OpenInExplorer(path);
 
 			}
 			catch (Exception ex)

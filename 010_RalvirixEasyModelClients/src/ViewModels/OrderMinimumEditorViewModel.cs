@@ -36,6 +36,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 			// We must navigate after being navigate to, otherwise the files of the irrelevant order are loaded first
 			// (even if everything is cached -> too slow)
 			base.OnNavigatedToSafe(navigationContext);
+			navigationContext.Parameters.Add("Options", ConfiguredOrder.SupportedScanTypes);
 			// The navigation parameters received here, such as the Order and EditProcess that
 			// UpdateRegions sends, are passed on unchanged to FilesView.
 			_RegionManager.RequestNavigate("FilesMinimumRegion", "FilesView", navigationContext.Parameters);

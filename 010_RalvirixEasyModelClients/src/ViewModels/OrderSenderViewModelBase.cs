@@ -2,6 +2,7 @@ using Prism.Commands;
 using Prism.Events;
 using Ralvirix.EasyModel.Services;
 using Ralvirix.Environment.Events;
+using Ralvirix.Services;
 
 namespace Ralvirix.EasyModel.Clients.ViewModels
 {
@@ -14,10 +15,14 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 
 		private readonly IUserUiService _UserUiService;
 
-		public OrderSenderViewModelBase(IEventAggregator eventAggregator, IUserUiService userUiService)
+		/// <summary>Tells the editor whether a newer program version is out (OrderEditor_NewVersionNotice).</summary>
+		public SelfUpdateService SelfUpdate { get; }
+
+		public OrderSenderViewModelBase(IEventAggregator eventAggregator, IUserUiService userUiService, SelfUpdateService selfUpdateService)
 			: base(eventAggregator)
 		{
 			_UserUiService = userUiService;
+			SelfUpdate = selfUpdateService;
 		}
 
 		protected override void OnConfiguredOrderChanged()
