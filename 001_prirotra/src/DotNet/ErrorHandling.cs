@@ -13,27 +13,27 @@ namespace prirotra.DotNet
 		public enum eLogVerbosity { LOW, HIGH }
 
 		public static void Require([DoesNotReturnIf(false)] bool condition, string conditionAsText) => Preconditions.Require(condition, conditionAsText);
-		public static void Require([NotNull] this object obj, string objAsText) => Preconditions.Require(obj, objAsText);
+		public static void Require([NotNull] object obj, string objAsText) => Preconditions.Require(obj, objAsText);
 
 		/// <summary>
 		/// Traces a caught exception as an error. With low verbosity only its message is traced,
 		/// as a warning.
 		/// </summary>
 		/// <param name="depth">How many inner exceptions are traced as well.</param>
-		public static void DealMessageError(this Exception e, int depth = 0, eLogVerbosity logVerbosity = eLogVerbosity.HIGH)
+		public static void DealMessageError(Exception e, int depth = 0, eLogVerbosity logVerbosity = eLogVerbosity.HIGH)
 		{
 			if (logVerbosity == eLogVerbosity.LOW)
 				Trace.TraceWarning(e.Message);
 			else
 				e.TraceError();
 			if (depth > 0 && e.InnerException != null)
-				e.InnerException.DealMessageError(depth - 1, logVerbosity);
+				DealMessageError(e.InnerException, depth - 1, logVerbosity);
 		}
 
-		public static void DealMessageError(this Exception e, bool dontFlush) => e.TraceError(!dontFlush);
+		public static void DealMessageError(Exception e, bool dontFlush) => e.TraceError(!dontFlush);
 
 		/// <summary>Traces an exception that is expected now and then, as information.</summary>
-		public static void DealMessageInfo(this Exception e) => e.TraceInfo();
+		public static void DealMessageInfo(Exception e) => e.TraceInfo();
 
 		public static void MessageError(string message) => Trace.TraceError(message);
 		public static void MessageInfo(string message) => Trace.TraceInformation(message);
@@ -47,5 +47,17 @@ namespace prirotra.DotNet
 		}
 
 		public static void TraceInfo(this Exception e) => Trace.TraceInformation(e.ToString());
+	}
+
+	/// <summary>
+	/// The extension forms of <see cref="ErrorHandling"/> (a using static of ErrorHandling calls
+	/// the plain forms by their simple names).
+	/// </summary>
+	public static class ErrorHandlingExtensions
+	{
+		public static void Require([NotNull] this object obj, string objAsText) => ErrorHandling.Require(obj, objAsText);
+		public static void DealMessageError(this Exception e, int depth = 0, ErrorHandling.eLogVerbosity logVerbosity = ErrorHandling.eLogVerbosity.HIGH) => ErrorHandling.DealMessageError(e, depth, logVerbosity);
+		public static void DealMessageError(this Exception e, bool dontFlush) => ErrorHandling.DealMessageError(e, dontFlush);
+		public static void DealMessageInfo(this Exception e) => ErrorHandling.DealMessageInfo(e);
 	}
 }

@@ -56,7 +56,7 @@ namespace Ralvirix.ViewModels
 		{
 			StateDescription = e.StateDescription;
 			// Only the done state closes the splash; other updates just change the text.
-			if (e.State == OperationState.StateDone)
+			if (e.State == OperationState.END)
 			{
                 RequestClose?.Invoke(null);
 			}

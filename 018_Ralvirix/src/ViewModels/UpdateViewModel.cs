@@ -1,7 +1,6 @@
 using Ralvirix.Environment.Mvvm;
 using prirotra.DotNet;
 using prirotra.DotNet.Hashing;
-using prirotra.DotNet.Hashing.SelfUpdate;
 using Prism.Commands;
 using Prism.Regions;
 using Prism.Services.Dialogs;
