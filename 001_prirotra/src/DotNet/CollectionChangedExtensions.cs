@@ -46,5 +46,14 @@ namespace prirotra.DotNet
 			foreach (var item in items.ToArray())
 				collection.Add(item);
 		}
+
+		/// <summary>Moves the handler from the old collection to the new one; either may be null.</summary>
+		public static void SubscribeCollectionChanged(this INotifyCollectionChanged old, INotifyCollectionChanged current, NotifyCollectionChangedEventHandler handler)
+		{
+			if (old != null)
+				old.CollectionChanged -= handler;
+			if (current != null)
+				current.CollectionChanged += handler;
+		}
 	}
 }

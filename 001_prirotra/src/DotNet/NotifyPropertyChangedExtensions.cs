@@ -19,5 +19,16 @@ namespace prirotra.DotNet
         {
             notifier.PropertyChanged -= handler;
         }
+
+        /// <summary>
+        /// Moves the handler from the old object to the new one; either may be null.
+        /// </summary>
+        public static void SubscribeItemPropertyChanged(this INotifyPropertyChanged old, INotifyPropertyChanged current, PropertyChangedEventHandler handler)
+        {
+            if (old != null)
+                old.PropertyChanged -= handler;
+            if (current != null)
+                current.PropertyChanged += handler;
+        }
     }
 }
