@@ -11,19 +11,6 @@ using Xunit;
 
 namespace Ralvirix.Tests
 {
-	/// <summary>
-	/// The order list builds its filtered view (CollectionViewSource, FilterEventArgs) in its
-	/// constructor: it loads only where WPF runs.
-	/// </summary>
-	public sealed class WpfListFactAttribute : FactAttribute
-	{
-		public WpfListFactAttribute()
-		{
-			if (!OperatingSystem.IsWindows())
-				Skip = "OrderListViewModel makes a CollectionViewSource (WPF) in its constructor";
-		}
-	}
-
 	public class ClientsTests
 	{
 		/// <summary>Answers each choice popup with the choice at Index and counts the popups.</summary>
@@ -53,7 +40,7 @@ namespace Ralvirix.Tests
 			return new OrderListViewModel(_Orders, _Focus, _Events, _Pushy, _Synchronizer, _User);
 		}
 
-		[WpfListFact]
+		[WpfFact("OrderListViewModel makes a CollectionViewSource (WPF) in its constructor")]
 		public void OrderListAddsOrdersAndOpensThem()
 		{
 			var list = NewOrderList();
@@ -73,7 +60,7 @@ namespace Ralvirix.Tests
 			return ((System.Collections.IEnumerable)source.GetType().GetProperty("View").GetValue(source)).Cast<OrderBase>().ToArray();
 		}
 
-		[WpfListFact]
+		[WpfFact("OrderListViewModel makes a CollectionViewSource (WPF) in its constructor")]
 		public void OrderListFiltersByRandomIdAndPatientName()
 		{
 			var list = NewOrderList();
@@ -91,7 +78,7 @@ namespace Ralvirix.Tests
 			Assert.Equal(2, Visible(list).Length);
 		}
 
-		[WpfListFact]
+		[WpfFact("OrderListViewModel makes a CollectionViewSource (WPF) in its constructor")]
 		public void OrderListCopiesAnOrderIntoANewOne()
 		{
 			var list = NewOrderList();
@@ -107,7 +94,7 @@ namespace Ralvirix.Tests
 			Assert.Same(copy, list.EditingInfo.ActiveOrder);
 		}
 
-		[WpfListFact]
+		[WpfFact("OrderListViewModel makes a CollectionViewSource (WPF) in its constructor")]
 		public void OrderListDeletesAnOrderOnlyWhenTheUserChoosesTo()
 		{
 			var list = NewOrderList();

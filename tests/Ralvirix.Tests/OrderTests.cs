@@ -11,14 +11,15 @@ using Xunit;
 namespace Ralvirix.Tests
 {
 	/// <summary>
-	/// Runs only where WPF loads (Windows): the jaw of configurable orders holds a WPF ridge curve.
+	/// Runs only where WPF loads (Windows); the reason names the WPF type on the tested path
+	/// (by default the ridge curve that the jaw of a configurable order holds).
 	/// </summary>
 	public sealed class WpfFactAttribute : FactAttribute
 	{
-		public WpfFactAttribute()
+		public WpfFactAttribute(string reason = "the jaw bones of configurable orders need WPF (JawRidge)")
 		{
 			if (!OperatingSystem.IsWindows())
-				Skip = "the jaw bones of configurable orders need WPF (JawRidge)";
+				Skip = reason;
 		}
 	}
 
