@@ -11,13 +11,26 @@ namespace Ralvirix.EasyModel.Services
 {
     /// <summary>
     /// JSON with the shared settings of prirotra.NewtonsoftJson: type names are written, so a file
-    /// read as OrderBase comes back as the derived order type it was written from.
+    /// read as OrderBase comes back as the derived order type it was written from. References are
+    /// kept for all values but arrays, which the reader cannot take back with a reference.
     /// </summary>
     public class SerializationService : ISerializationService
     {
         public const string SNAPSHOT_FILE_NAME = "snapshot.json";
 
         protected static readonly JsonSerializerSettings _Settings = prirotra.NewtonsoftJson.Settings.Create(new DefaultSerializationBinder());
+
+        static SerializationService() => _Settings.ContractResolver = new ArraysByValueResolver();
+
+        private class ArraysByValueResolver : DefaultContractResolver
+        {
+            protected override JsonArrayContract CreateArrayContract(Type objectType)
+            {
+                var contract = base.CreateArrayContract(objectType);
+                if (objectType.IsArray) contract.IsReference = false;
+                return contract;
+            }
+        }
 
         protected IEventAggregator _EventAggregator;
 

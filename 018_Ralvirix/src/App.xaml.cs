@@ -107,6 +107,10 @@ namespace Ralvirix
         protected override async void OnInitialized()
         {
             var regionManager = Container.Resolve<IRegionManager>();
+            // The logout button's services come from PushyInteractionsModule, initialized after the shell.
+            var logout = Container.Resolve<LogoutButtonView>();
+            DockPanel.SetDock(logout, Dock.Right);
+            regionManager.Regions[RegionNames.ToolBarRegion].Add(logout);
             var splashHost = new ContentControl();
             var splash = new Window { Content = splashHost, Width = 640, Height = 400, WindowStyle = WindowStyle.None, WindowStartupLocation = WindowStartupLocation.CenterScreen };
             RegionManager.SetRegionManager(splash, regionManager);

@@ -233,6 +233,19 @@ namespace Ralvirix.Tests
 			GC.KeepAlive(synchronizer2);
 		}
 
+		/// <summary>
+		/// The preferences' socket heights as UserService.Logout writes them and its constructor
+		/// reads them (UserService and Preferences name their folders by the main module's product
+		/// name, which the test host here does not have).
+		/// </summary>
+		[Fact]
+		public void StoredSocketHeightsAreReadBack()
+		{
+			var folder = Directory.CreateTempSubdirectory().FullName;
+			new SerializationService(new EventAggregator()).ObjectToFile(new double[] { 12, 14 }, folder, UserService.PREFERENCES_FILENAME);
+			Assert.Equal(new double[] { 12, 14 }, SerializationService.FileToObject<double[]>(folder, UserService.PREFERENCES_FILENAME));
+		}
+
 		[Fact]
 		public void UserFocusServiceOpensSwitchesAndStopsEditProcesses()
 		{
