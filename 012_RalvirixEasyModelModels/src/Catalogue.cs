@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using prirotra.DotNet;
 using Ralvirix.EasyModel.Localization;
+using Ralvirix.Environment.Models;
 using Ralvirix.Models.Data;
 
 namespace Ralvirix.EasyModel.Models
@@ -30,10 +31,10 @@ namespace Ralvirix.EasyModel.Models
 			new ScanType { Name = CatalogueTexts.ScanType_Registration, ProposedPersistentAdress = "registration", IsOcclusion = true },
 			new ScanType { Name = CatalogueTexts.ScanType_Gingiva, ProposedPersistentAdress = "gingiva", IsGingiva = true },
 			new ScanType { Name = CatalogueTexts.ScanType_Stump, ProposedPersistentAdress = "stump", IsRemoveable = true },
-			new ScanType { Name = CatalogueTexts.ScanType_Cast, ProposedPersistentAdress = "cast" },
-			new ScanType { Name = CatalogueTexts.ScanType_Aligner, ProposedPersistentAdress = "aligner" },
-			new ScanType { Name = CatalogueTexts.ScanType_Curette, ProposedPersistentAdress = "curette" },
-			new ScanType { Name = CatalogueTexts.ScanType_DrillingJig, ProposedPersistentAdress = "drilling-jig" },
+			new ManufacturableScanType { Name = CatalogueTexts.ScanType_Cast, ProposedPersistentAdress = "cast", JobPrint = new Job { Name = "200 300" } },
+			new ManufacturableScanType { Name = CatalogueTexts.ScanType_Aligner, ProposedPersistentAdress = "aligner", JobPrint = new Job { Name = "200 301" } },
+			new ManufacturableScanType { Name = CatalogueTexts.ScanType_Curette, ProposedPersistentAdress = "curette", JobPrint = new Job { Name = "200 302" } },
+			new ManufacturableScanType { Name = CatalogueTexts.ScanType_DrillingJig, ProposedPersistentAdress = "drilling-jig", JobPrint = new Job { Name = "200 303" } },
 		};
 
 		public static IEnumerable<ScanType> ScanTypesUnconfigurable => ScanTypes;

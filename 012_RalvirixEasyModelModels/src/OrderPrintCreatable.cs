@@ -429,7 +429,7 @@ namespace Ralvirix.EasyModel.Models
         {
             foreach (var i in EditJaw.Bones)
             {
-                i.Base.Subscribe(BaseChanged, false);
+                i.Base.Subscribe(BaseChanged, deep: true);
             }
         }
 

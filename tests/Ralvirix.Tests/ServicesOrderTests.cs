@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Prism.Events;
@@ -127,6 +128,25 @@ namespace Ralvirix.Tests
 			Assert.True(addresses[0].IsDefaultShippingAddress);
 			Assert.False(addresses[1].IsDefaultShippingAddress);
 			Assert.Equal("Graz", addresses[1].City);
+		}
+
+		/// <summary>
+		/// The sales line of a printed scan as OutboxService fills the request templates (they are
+		/// read through WPF there); the order system prices it from its price list.
+		/// </summary>
+		[Fact]
+		public async Task MinimumOrderWithACastScanIsPricedByTheOrderSystem()
+		{
+			var order = new OrderMinimum();
+			order.Files.Add(new Scan("cast.stl") { Type = Catalogue.ScanTypes.Single(t => t.ProposedPersistentAdress == "cast") });
+			var group = Assert.Single(order.JobGroups);
+			var line = ServicesOrderTests.Template("Request_CreateSalesOrder_SalesLine.xml").Replace("{LineNumber}", "1").Replace("{Name}", group.Name).Replace("{Quantity}", group.Count.ToString());
+			var request = Regex.Replace(ServicesOrderTests.Template("Request_CalcSalesOrder.xml").Replace("{CustomerNumber}", "10001").Replace("{Jobs}", line), "{[A-Za-z]+}", "");
+			using var web = new RalvirixWebService();
+
+			var priced = await web.PerformCommonSoapRequestAsync<OrderInNavision>(_Servers.OrderSystem("InboundCalcOrderIISWebService.svc"),
+				request, "<inboundCalcSalesOrder>", "</inboundCalcSalesOrder>", CancellationToken.None);
+			Assert.Equal(22m, priced.Total_Amount);
 		}
 
 		[Fact]

@@ -39,12 +39,22 @@ namespace prirotra.Tests
 		}
 
 		[Fact]
+		public void ModelSubscriptionRunsTheHandlerAtOnceAsForEveryProperty()
+		{
+			var person = new Person { Name = "Ada" };
+			var seen = new List<string>();
+			person.Subscribe((s, e) => { if (e.Is(nameof(Person.Name))) seen.Add(person.Name); });
+			person.Name = "Grace";
+			Assert.Equal(new[] { "Ada", "Grace" }, seen);
+		}
+
+		[Fact]
 		public void LazyCacheComputesOnceAndAgainAfterInvalidate()
 		{
 			int runs = 0;
 			var cache = new LazyCache<int>(cancel => ++runs);
 			var changes = new List<string>();
-			cache.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+			cache.Subscribe((s, e) => changes.Add(e.PropertyName)); // unlike a model's, not called at once
 			Assert.Equal(1, cache.Value);
 			Assert.Equal(1, cache.Value);
 			cache.Invalidate();

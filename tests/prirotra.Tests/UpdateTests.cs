@@ -30,7 +30,7 @@ namespace prirotra.Tests
 		{
 			using var server = new LoopbackServer();
 			server.Files["stable/active.txt"] = Encoding.UTF8.GetBytes($"v9.9.9 | {server.BaseUri}stable/v9.9.9.zip | app");
-			server.Files["stable/v9.9.9.zip"] = Zip(("app/tool.txt", "new"), ("app/extra.txt", "added"), ("other/ignored.txt", "x"));
+			server.Files["stable/v9.9.9.zip"] = Zip(("app/tool.txt", "new"), ("app/extra.txt", "added"), ("app/sub/", ""), ("app/sub/new.txt", "in a new folder"), ("other/ignored.txt", "x"));
 			string installed = Directory.CreateTempSubdirectory().FullName;
 			File.WriteAllText(Path.Combine(installed, "tool.txt"), "old");
 			string previous = Environment.CurrentDirectory;
@@ -48,6 +48,7 @@ namespace prirotra.Tests
 				Assert.Equal("new", File.ReadAllText(Path.Combine(installed, "tool.txt")));
 				Assert.Equal("old", File.ReadAllText(Path.Combine(installed, "tool.txt.old")));
 				Assert.Equal("added", File.ReadAllText(Path.Combine(installed, "extra.txt")));
+				Assert.Equal("in a new folder", File.ReadAllText(Path.Combine(installed, "sub", "new.txt")));
 				Assert.False(File.Exists(Path.Combine(installed, "ignored.txt")));
 			}
 			finally

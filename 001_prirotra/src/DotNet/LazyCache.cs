@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Threading;
 
 namespace prirotra.DotNet
@@ -50,5 +51,12 @@ namespace prirotra.DotNet
 			}
 			RaisePropertyChanged(nameof(Value));
 		}
+
+		/// <summary>
+		/// The handler hears of each Invalidate; unlike a model's subscription it is not called at
+		/// once, since that would compute nothing but an early rebuild.
+		/// </summary>
+		/// <param name="deep">Changes inside the value as well: the cached meshes and geometries report none, so each comes as a new value through Invalidate.</param>
+		public new void Subscribe(PropertyChangedEventHandler handler, bool deep = false) => PropertyChanged += handler;
 	}
 }

@@ -46,8 +46,9 @@ namespace prirotra.DotNet
 		protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)
 			=> PropertyChanged?.Invoke(this, args);
 
+		/// <summary>The subscription of the extension of the same name, for derived classes' own calls.</summary>
 		/// <param name="invokeInitial">Whether the handler is called at once, as if all properties had changed.</param>
-		public void Subscribe(PropertyChangedEventHandler handler, bool invokeInitial = false)
+		public void Subscribe(PropertyChangedEventHandler handler, bool invokeInitial)
 			=> NotifyPropertyChangedExtensions.Subscribe(this, handler, invokeInitial);
 	}
 

@@ -70,6 +70,9 @@ namespace prirotra.Update.Implementations {
                                     continue; // It's not the one we are looking for.
                                 }
                             }
+                            if ( tEntry.Name.Length == 0 ) {
+                                continue; // A folder entry: folders are made for the files in them.
+                            }
                             string tRelativeTargetFilePath = tEntry.FullName.Substring( tDirPrefix.Length );
                             tRelativeTargetFilePath = Path.Combine( ExtractTargetDirectory, tRelativeTargetFilePath );
                             if ( !Path.GetFullPath( tRelativeTargetFilePath ).StartsWith( tExtractBaseFullPath, StringComparison.Ordinal ) ) {
@@ -83,6 +86,7 @@ namespace prirotra.Update.Implementations {
                                 string tCollidingRenameTarget = tRelativeTargetFilePath + PreviousVersionSuffix;
                                 FileMoveBlocking( tRelativeTargetFilePath, tCollidingRenameTarget );
                             }
+                            Directory.CreateDirectory( Path.GetDirectoryName( tRelativeTargetFilePath ) );
                             tEntry.ExtractToFile( tRelativeTargetFilePath, overwrite: true );
                         } catch ( Exception tx ) {
                             ErrorHandling.DealMessageError( tx );
