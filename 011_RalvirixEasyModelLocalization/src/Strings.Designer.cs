@@ -455,6 +455,12 @@ namespace Ralvirix.EasyModel.Localization {
             }
         }
         
+        public static string OrderConfigurator_Dental_ModelPlates {
+            get {
+                return ResourceManager.GetString("OrderConfigurator_Dental_ModelPlates", resourceCulture);
+            }
+        }
+        
         public static string OrderConfigurator_Dental_ModelShape {
             get {
                 return ResourceManager.GetString("OrderConfigurator_Dental_ModelShape", resourceCulture);

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using prirotra.Mesh.Sharp;
+using Ralvirix.EasyModel.Localization;
+using Ralvirix.EasyModel.Models;
 using Ralvirix.Models;
 using Ralvirix.Models.Operations;
 using Xunit;
@@ -99,6 +101,16 @@ namespace Ralvirix.Tests
 			// (x, y, z) in the file becomes (x, z, -y): the Z-up corner (0, 0, 2) is Y-up (0, 2, 0)
 			Assert.Contains(Enumerable.Range(0, 3), i => positions[3 * i] == 0 && positions[3 * i + 1] == 2 && positions[3 * i + 2] == 0);
 			Assert.Equal(new double[] { 0, 0, 0, 1, 2, 0 }, mesh.ReadBoundingBox());
+		}
+
+		[Fact]
+		public void ScaninfoImportWarningNamesTheSkippedTooth()
+		{
+			var path = Path.GetTempFileName();
+			File.WriteAllText(path, "<ScanInfo><Teeth><ScanTooth><Number>14</Number></ScanTooth></Teeth></ScanInfo>");
+			var warning = Assert.Throws<AggregateInfoExceptionBase>(() => ExocadIo.ImportImplantsFromScaninfo(new ToothSpot[0], path));
+			File.Delete(path);
+			Assert.Contains(string.Format(Strings.ImportScaninfoCommon_NoMatchingToothHere, "14"), (string)warning.Info.Description);
 		}
 	}
 }

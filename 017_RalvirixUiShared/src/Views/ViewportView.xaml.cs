@@ -16,6 +16,8 @@ namespace Ralvirix.UiShared.Views
             InitializeComponent();
             // the 3-D elements are no logical children: they get the view model themselves
             DataContextChanged += (s, e) => { TheViewBox.DataContext = e.NewValue; ThePointer.DataContext = e.NewValue; };
+            // AutoWireViewModel has already set the view model inside InitializeComponent, before the handler above
+            TheViewBox.DataContext = ThePointer.DataContext = DataContext;
         }
 
         public ViewportViewModel Model => DataContext as ViewportViewModel;
