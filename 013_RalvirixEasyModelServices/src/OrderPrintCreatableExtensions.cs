@@ -13,10 +13,5 @@ namespace Ralvirix.EasyModel.Services
             // Wraps each mesh and scan pair as a target file, evaluated lazily on enumeration.
             return p.DesignOutputGeometries.Select(t => new TargetFileFromMesh(t.Item2, t.Item1));
         }
-
-        /// <summary>
-        /// The name the send dialog uses.
-        /// </summary>
-        public static IEnumerable<TargetFile> DesignOutputToTargetFiles(this OrderPrintCreatable p) => p.DesignOutputGeometriesAsTargetFiles();
     }
 }

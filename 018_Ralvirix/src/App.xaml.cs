@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using prirotra.DotNet;
-using prirotra.DotNet.Hashing;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
@@ -126,33 +125,30 @@ namespace Ralvirix
             regionManager.RequestNavigate(RegionNames.ContentRegion, "OrderEditProcessesView");
 
             var updateService = Container.Resolve<UpdateService>();
-            var selfUpdateService = Container.Resolve<SelfUpdateService>();
-            if (!Container.Resolve<ILicenseService>().Active.Has(Licenses.PRINT))
-                selfUpdateService.SetupForSubmit();
-            selfUpdateService.StartUpdatingTargetVersion();
+            Container.Resolve<SelfUpdateService>().StartUpdatingTargetVersion();
             updateService.StartObserving();
 
             await Container.Resolve<OrderIntegrationService>().HandleArgs(_Args);
         }
 
         /// <summary>
-        /// Verifies the installation against the version file of the licence's channel; when it is
-        /// not current, the update dialog applies the target version.
+        /// Verifies the installation against the version file of the licence's channel (that of
+        /// the self-update service, which then goes on polling it); when it is not current, the
+        /// update dialog applies the target version.
         /// </summary>
         private async System.Threading.Tasks.Task CheckInstallation(IProgress<ProgressUpdate> progress)
         {
             try
             {
-                bool upload = !Container.Resolve<ILicenseService>().Active.Has(Licenses.PRINT);
-                var selfUpdate = new SelfUpdate(Container.Resolve<UpdateService>().HttpClient);
-                if (upload)
-                    selfUpdate.VersionCacheFolder += "Upload";
-                var updater = new SelfUpdateAutomatic(selfUpdate);
-                if (!await updater.InitAndVerifyAsync(UpdateService.UriFromFtpPath((upload ? "upload" : "full") + "/active.txt"), progress))
+                var selfUpdateService = Container.Resolve<SelfUpdateService>();
+                if (!Container.Resolve<ILicenseService>().Active.Has(Licenses.PRINT))
+                    selfUpdateService.SetupForSubmit();
+                var updater = selfUpdateService.Updater;
+                if (!await updater.InitAndVerifyAsync(selfUpdateService.VersionRequestUri, progress))
                     Container.Resolve<IDialogService>().ShowDialog("UpdateView", new DialogParameters
                     {
                         { UpdateViewModel.PARAMETER_UPDATER, updater },
-                        { UpdateViewModel.PARAMETER_TARGET_VERSION, selfUpdate.TargetVersion },
+                        { UpdateViewModel.PARAMETER_TARGET_VERSION, updater.Wrapped.TargetVersion },
                     }, result => { });
             }
             catch (Exception e)

@@ -15,10 +15,5 @@ namespace prirotra.DotNet
 			var end = text.IndexOf(endToken, start, System.StringComparison.Ordinal);
 			return end < 0 ? null : text.Substring(start, end - start);
 		}
-
-		/// <summary>
-		/// Reads the XML text with the XmlSerializer of Abbreviations.DeserializeXml.
-		/// </summary>
-		public static T DeserializeXml<T>(this string xml) => Abbreviations.DeserializeXml<T>(xml);
 	}
 }

@@ -118,7 +118,7 @@ namespace prirotra.DotNet
 		}
 
 		static public T
-			DeserializeXml<T>(string p, System.Xml.Serialization.XmlSerializer serializer = null)
+			DeserializeXml<T>(this string p, System.Xml.Serialization.XmlSerializer serializer = null)
 		{
 			if (serializer == null) serializer = NewXmlSerializer<T>();
 			using var sr = new System.IO.StringReader(p);

@@ -5,7 +5,7 @@
  * active process, or of that process's Stage, calls UpdateRegions, which picks the views for
  * EditRegion, SideNavigation and ToolsRegion. Commands pass stop and print-creation requests to
  * the focus service and the event aggregator, and a Homesick event returns the active process to
- * the Editing stage.
+ * the overview stage.
  */
 using System;
 using System.Collections.Specialized;

@@ -147,7 +147,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 				{
 					var pc = _OrderToSend as OrderPrintCreatable;
 					ErrorHandling.Require(pc, "Order to send is OrderPrintCreatable");
-					await _OutboxService.SendOrderAsync(pc, pc.DesignOutputToTargetFiles(), new Progress<ProgressUpdate>(p => Progress = ((100 * p.FractionDone))));
+					await _OutboxService.SendOrderAsync(pc, pc.DesignOutputGeometriesAsTargetFiles(), new Progress<ProgressUpdate>(p => Progress = ((100 * p.FractionDone))));
 				}
 				else
 					await _OutboxService.SendOrderWithFilesAsync(_OrderToSend, new Progress<ProgressUpdate>(p => Progress = ((100 * p.FractionDone))));

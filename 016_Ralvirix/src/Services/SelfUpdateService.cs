@@ -31,7 +31,10 @@ namespace Ralvirix.Services
 		/// Submit mode reads the version file from "upload" instead of "full", so SetupForSubmit
 		/// must run before polling starts.
 		/// </summary>
-		protected Uri VersionRequestUri => UpdateService.UriFromFtpPath((_Submit ? "upload" : "full") + "/" + TargetVersionFileName);
+		public Uri VersionRequestUri => UpdateService.UriFromFtpPath((_Submit ? "upload" : "full") + "/" + TargetVersionFileName);
+
+		/// <summary>The updater of the version file above, e.g. for the installation check at the start.</summary>
+		public SelfUpdateAutomatic Updater => _SelfUpdateAutomatic;
 
 		public SelfUpdateService(UpdateService updateService)
 		{

@@ -76,7 +76,7 @@ namespace Ralvirix.Services
                     using var streamContent = new StreamContent(stream);
                     form.Add(streamContent, "File", fileName);
 
-                    var url = new Uri(new Uri(UserGroup.OrderSystemBetaTester ? Environment.Properties.Settings.Default.UploadServerBeta : Environment.Properties.Settings.Default.UploadServer), "api/UploadFile");
+                    var url = Environment.Properties.Settings.ServerAddress(UserGroup.OrderSystemBetaTester ? Environment.Properties.Settings.Default.UploadServerBeta : Environment.Properties.Settings.Default.UploadServer, "api/UploadFile");
                     using var response = await _Http.PostAsync(url, form);
                     System.Diagnostics.Trace.TraceInformation($"Received file upload response of \"{fileName}\", order {orderId}");
                     // Non-success responses are handled by HandleCommon.

@@ -127,7 +127,7 @@ namespace prirotra.Mesh.Sharp
 			var nameStr = $"fail_{randomStr}_{parameters.tolerance.ToString(CultureInfo.InvariantCulture)}_{operation.Item1}_{operation.Item2}";
 						try
 						{
-							// Stored with its matrix as unTransformMatrix so the file keeps the
+							// Stored with its matrix as transformMatrix so the file keeps the
 							// mesh together with the placement used in the call.
 							parameters.meshA.StoreToFile(
 								Path.Combine(DebugOutputFolderPath, nameStr + "_A.82msh"),
