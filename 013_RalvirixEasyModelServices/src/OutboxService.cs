@@ -269,7 +269,7 @@ namespace Ralvirix.EasyModel.Services
 		public async Task<OrderInNavision> CalcOrderAsync(OrderMinimum p, CancellationToken cancellationToken)
 		{
 			var result = await _RalvirixWebService.PerformCommonSoapRequestAsync<OrderInNavision>(
-					Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.OrderServer, OrderSystemPart + "/InboundCalcOrderIISWebService.svc"),
+					Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.OrderServer, OrderSystemPart + "/InboundCalcOrderIISWebService.svc").AbsoluteUri,
 					GenerateOrderRequestContent(p, ORDER_REQUEST_ACTION_CALC, _UserService.AuthenticationInfo!.CustomerNumber!),
 					"<inboundCalcSalesOrder>",
 					"</inboundCalcSalesOrder>",
@@ -293,7 +293,7 @@ namespace Ralvirix.EasyModel.Services
 
 			var content = GenerateOrderRequestContent(p, ORDER_REQUEST_ACTION_CREATE, _UserService.AuthenticationInfo!.CustomerNumber!);
 			Trace.TraceInformation("Request content:\n" + content);
-			using var response = await _RalvirixWebService.PerformRequestAsync(Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.OrderServer, OrderSystemPart + "/InboundCreateOrderIISWebService.svc"),
+			using var response = await _RalvirixWebService.PerformRequestAsync(Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.OrderServer, OrderSystemPart + "/InboundCreateOrderIISWebService.svc").AbsoluteUri,
 				content, CancellationToken.None);
 			await response.HandleCommon();
 		}

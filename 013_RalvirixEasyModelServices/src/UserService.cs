@@ -81,7 +81,7 @@ namespace Ralvirix.EasyModel.Services
             OutboxService.ReplaceToken(ref tString, "{CustomerNumber}", customerNumber);
 
             var result = await _RalvirixWebService.PerformCommonSoapRequestAsync<ShippingAddressesResponse>(
-                Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.CustomerServer, Ralvirix.Environment.Data.UserGroup.OrderSystemPart + "/OutboundCustShipToAddressIISWebService.svc"),
+                Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.CustomerServer, Ralvirix.Environment.Data.UserGroup.OrderSystemPart + "/OutboundCustShipToAddressIISWebService.svc").AbsoluteUri,
                 tString,
                 "<GetShipToAddressesResponse xmlns=\"http://tempuri.org/OutboundCustShipToAddressIISWebService/\">",
                 "</GetShipToAddressesResponse>",
@@ -227,7 +227,7 @@ namespace Ralvirix.EasyModel.Services
                 Trace.TraceInformation("creating customer check request");
 
                 var request = _RalvirixWebService.CreateRequest(
-                    Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.CustomerServer, systemPart + "/InboundCheckCustDDLIISWebService.svc"), tRequestString);
+                    Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.CustomerServer, systemPart + "/InboundCheckCustDDLIISWebService.svc").AbsoluteUri, tRequestString);
 
                 var response = await _RalvirixWebService.GetResponseAsync(request);
 

@@ -7,6 +7,6 @@ namespace Ralvirix.Environment.Properties
         /// <summary>
         /// The absolute address of a path on one of the servers these settings name.
         /// </summary>
-        public static string ServerAddress(string server, string path) => new Uri(new Uri(server), path).AbsoluteUri;
+        public static Uri ServerAddress(string server, string path) => new Uri(new Uri(server), path);
     }
 }

@@ -45,7 +45,7 @@ namespace Ralvirix.Services
 		/// </summary>
 		public static Uri UriFromFtpPath(string p)
 		{
-			return new Uri(new Uri(Environment.Properties.Settings.Default.UpdateServer), p);
+			return Environment.Properties.Settings.ServerAddress(Environment.Properties.Settings.Default.UpdateServer, p);
 		}
 
 		public UpdateService()
