@@ -93,11 +93,13 @@ namespace prirotra.Tests
 		[Fact]
 		public void SelfUpdateKeepsEntriesInsideTheirDirectoryAndTheTargetFolder()
 		{
-			using var zip = new ZipArchive(new MemoryStream(Zip(("bin/a.txt", ""), ("other/b.txt", ""), ("bin/../../c.txt", ""))));
+			using var zip = new ZipArchive(new MemoryStream(Zip(("bin/a.txt", ""), ("other/b.txt", ""), ("bin/../../c.txt", ""), ("Bin/d.txt", ""))));
 			string root = Path.Combine(Path.GetTempPath(), "root");
 			Assert.Equal(Path.Combine(root, "a.txt"), SelfUpdate.TargetFilePathOnDrive(zip.Entries[0], "bin", root));
 			Assert.Null(SelfUpdate.TargetFilePathOnDrive(zip.Entries[1], "bin", root));
 			Assert.Null(SelfUpdate.TargetFilePathOnDrive(zip.Entries[2], "bin", root));
+			// The directory in the version file is matched ignoring case.
+			Assert.Equal(Path.Combine(root, "d.txt"), SelfUpdate.TargetFilePathOnDrive(zip.Entries[3], "bin", root));
 		}
 
 		[Fact]

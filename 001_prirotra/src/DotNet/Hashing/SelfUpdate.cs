@@ -222,7 +222,7 @@ namespace prirotra.DotNet.Hashing
 
             directoryInArchive = string.IsNullOrEmpty( directoryInArchive ) ? "" : directoryInArchive + "/";
 
-            if( !string.IsNullOrEmpty( directoryInArchive ) && !entry.FullName.StartsWith( directoryInArchive ) )
+            if( !string.IsNullOrEmpty( directoryInArchive ) && !entry.FullName.StartsWith( directoryInArchive , StringComparison.OrdinalIgnoreCase ) )
                 return null;
 
             string relativePath = entry.FullName.Substring( directoryInArchive.Length );
