@@ -32,11 +32,11 @@ namespace prirotra.DotNet
                 while ((nextValue = reader.ReadAsDouble()).HasValue)
                 {
                     // Values beyond the list length are dropped after a warning, and the rest of
-                    // the array is not read.
+                    // the array is still read.
                     if (valueIndexer >= existingValue.Count)
                     {
                         Trace.TraceWarning($"Too many values read for NumberParameter list at {reader.Path}. Excess values are discarded.");
-                        break;
+                        continue;
                     }
 
                     existingValue[valueIndexer++].Value = nextValue.Value;
