@@ -48,6 +48,7 @@ namespace prirotra.DotNet
 
         [Obsolete("needs fixing")]
         public static bool IsInsideOrSame(this string test, string container) => 
-            Path.GetFullPath(test).StartsWith(Path.GetFullPath(container));
+            (Path.GetFullPath(test) + Path.DirectorySeparatorChar).StartsWith(
+                Path.GetFullPath(container).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar);
     }
 }
