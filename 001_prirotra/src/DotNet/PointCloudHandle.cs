@@ -229,7 +229,7 @@ namespace prirotra.DotNet
             get
             {
                 UnmanagedArray_double pos;
-                ReadPointCloudPointPosition(Value, &pos);
+                ReadPointCloudPointPosition(Value, &pos).ThrowIfError();
                 return pos.itemCount;
             }
         }
@@ -314,7 +314,7 @@ namespace prirotra.DotNet
                 if (result == null)
                     result = transformed;
                 else
-                    result.Append(transformed);
+                    using (transformed) result.Append(transformed);
             }
             return result;
         }
