@@ -15,7 +15,7 @@ namespace prirotra.DotNet
         }
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return ReadJson(reader, objectType, (T)existingValue);
+            return ReadJson(reader, objectType, existingValue == null ? default(T) : (T)existingValue);
         }
 
         public override bool CanConvert(Type objectType)
