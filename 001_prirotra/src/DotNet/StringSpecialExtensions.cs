@@ -36,6 +36,8 @@ namespace prirotra.DotNet
 		/// </summary>
 		static void PrepareReplacements()
 		{
+			lock (_ReplacementsLock)
+			{
 			if (_UmlautsReplacements == null)
 			{
 				_UmlautsReplacements = new();
@@ -56,6 +58,7 @@ namespace prirotra.DotNet
 				_XmlReplacements['&'] = "&amp;";
 				_XmlReplacements['\''] = "&apos;";
 				_XmlReplacements['\"'] = "&quot;";
+			}
 			}
 		}
 
@@ -171,6 +174,7 @@ namespace prirotra.DotNet
 
 		static Dictionary<char, string>? _XmlReplacements = null;
 		static Dictionary<char, string>? _UmlautsReplacements = null;
+		static readonly object _ReplacementsLock = new();
 		public static IEnumerable<char> ReplaceXmlCharacters(this IEnumerable<char> str)
 		{
 			PrepareReplacements();
