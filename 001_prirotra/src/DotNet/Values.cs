@@ -197,18 +197,21 @@ namespace prirotra.DotNet
 
 		static public byte[] ReadAllBytes(this System.IO.Stream fromStream)
 		{
-			// Fast path reads Length bytes in one call. It assumes the position is at 0 and that a
-			// single Read fills the buffer. If it throws, the error is traced and the copy path
-			// below runs.
+			// Fast path reads the bytes from the current position to Length, repeating Read until
+			// the end. If it throws, the error is traced and the copy path below runs from the
+			// starting position.
 			if (fromStream.CanSeek)
 			{
+				var start = fromStream.Position;
 				try
 				{
-					var buffer = new byte[fromStream.Length];
-					fromStream.Read(buffer);
+					var buffer = new byte[fromStream.Length - start];
+					int total = 0, read;
+					while (total < buffer.Length && (read = fromStream.Read(buffer, total, buffer.Length - total)) > 0) total += read;
+					if (total < buffer.Length) Array.Resize(ref buffer, total);
 					return buffer;
 				}
-				catch (Exception exc) { exc.TraceErrorException(false); }
+				catch (Exception exc) { exc.TraceErrorException(false); fromStream.Position = start; }
 			}
 			using var longWay = new System.IO.MemoryStream();
 			fromStream.CopyTo(longWay);
@@ -221,13 +224,16 @@ namespace prirotra.DotNet
 			// fast path is traced and then retried through the copy path.
 			if (fromStream.CanSeek)
 			{
+				var start = fromStream.Position;
 				try
 				{
-					var result = new byte[fromStream.Length];
-					await fromStream.ReadAsync(result, cancellationToken);
+					var result = new byte[fromStream.Length - start];
+					int total = 0, read;
+					while (total < result.Length && (read = await fromStream.ReadAsync(result, total, result.Length - total, cancellationToken)) > 0) total += read;
+					if (total < result.Length) Array.Resize(ref result, total);
 					return result;
 				}
-				catch (Exception exc) { exc.TraceErrorException(false); }
+				catch (Exception exc) { exc.TraceErrorException(false); fromStream.Position = start; }
 			}
 			using var target = new System.IO.MemoryStream();
 			await fromStream.CopyToAsync(target, cancellationToken);
@@ -347,7 +353,7 @@ namespace prirotra.DotNet
 				while (true)
 				{
 					var args = new List<string>();
-					using (var pipe = new System.IO.Pipes.NamedPipeServerStream(_PipeName, System.IO.Pipes.PipeDirection.In))
+					using (var pipe = new System.IO.Pipes.NamedPipeServerStream(_PipeName, System.IO.Pipes.PipeDirection.In, 1, System.IO.Pipes.PipeTransmissionMode.Byte, System.IO.Pipes.PipeOptions.Asynchronous))
 					{
 						await pipe.WaitForConnectionAsync(shutdownCancellationToken);
 						// Checked after connecting, so a cancellation racing a connection stops
