@@ -38,7 +38,7 @@ namespace prirotra.DotNet
 		/// </summary>
 		public static IEnumerable<System.Numerics.Vector3> ToVector3 (this IEnumerable<float> floats)
 		{
-			var iter = floats.GetEnumerator();
+			using var iter = floats.GetEnumerator();
 			while (true)
 			{
 				// All three fields are assigned before the vector is yielded, so it is never
