@@ -14,9 +14,11 @@ namespace prirotra.DotNet
 			// ContentLength must be set before the request stream is opened and must match the
 			// encoded byte count, not the string length.
 			request.ContentLength = byteArray.Length;
-			System.IO.Stream dataStream = request.GetRequestStream();
-			dataStream.Write(byteArray, 0, byteArray.Length);
-			dataStream.Close();
+			using (System.IO.Stream dataStream = request.GetRequestStream())
+			{
+				dataStream.Write(byteArray, 0, byteArray.Length);
+				dataStream.Close();
+			}
 		}
 	}
 }
