@@ -106,7 +106,7 @@ namespace prirotra.Mesh.Sharp.Editing
 	            positions = default;
 
 	        // Any failure, including a non-success Result turned into an exception by
-	        // ThrowIfError, is traced and swallowed. Callers get no error signal.
+	        // ThrowIfError, is traced and then rethrown to the caller.
 	        try
 	        {
                 fixed (int* pSelectionLock = pSelection)
@@ -119,7 +119,7 @@ namespace prirotra.Mesh.Sharp.Editing
                     }
 	            }
             }
-	        catch (Exception exc) { exc.TraceErrorException(false); }
+	        catch (Exception exc) { exc.TraceErrorException(false); throw; }
         }
 	}
 }
