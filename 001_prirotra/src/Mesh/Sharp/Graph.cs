@@ -71,7 +71,7 @@ namespace prirotra.Mesh.Sharp
 			try
 			{
 				using (new ScopeTracer("UpdateTriangleGraph"))
-					UpdateTriangleGraph((void*)graph, subdiv, (void*)mesh);
+					UpdateTriangleGraph((void*)graph, subdiv, (void*)mesh).ThrowIfError();
 				mesh.UpdateMemoryPressure();
 				graph.UpdateMemoryPressure();
 			}
