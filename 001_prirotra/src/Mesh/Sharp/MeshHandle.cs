@@ -110,7 +110,8 @@ namespace prirotra.Mesh.Sharp
         {
             // With a matrix, a transformed copy is written and this mesh stays unchanged; without
             // one, positions are written as they are.
-            var mesh = transformMatrix == null ? this : Transformed(transformMatrix);
+            using var transformedCopy = transformMatrix == null ? null : Transformed(transformMatrix);
+            var mesh = transformedCopy ?? this;
             // File.Create truncates an existing file, so a failure in StoreToMemory leaves an
             // empty file behind.
             using var stream = System.IO.File.Create(filePath);
@@ -313,15 +314,16 @@ namespace prirotra.Mesh.Sharp
         /// <returns>copy with <see cref="ApplyPhongBreak"/> applied or this instance</returns>
         public MeshHandle TryApplyPhongBreakOnCopy(double dotLimit)
         {
+            MeshHandle copy = null;
             try
             {
                 // Copy sits inside the try, so a failed copy also falls back to returning this
                 // instance.
-                var copy = Copy();
+                copy = Copy();
                 copy.ApplyPhongBreak(dotLimit);
                 return copy;
             }
-            catch (Exception e) { e.TraceErrorException(); }
+            catch (Exception e) { e.TraceErrorException(); copy?.Dispose(); }
             // On failure the caller receives the unmodified original rather than a copy, and
             // should not dispose it assuming it is a copy.
             return this;
