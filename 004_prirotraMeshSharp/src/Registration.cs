@@ -67,7 +67,7 @@ namespace prirotra.Mesh.Sharp
                 }
             }
             catch (Exception e)
-            { ErrorHandling.DealMessageError(e); }
+            { ErrorHandling.DealMessageError(e); return null; }
             return m;
         }
 

@@ -37,8 +37,8 @@ namespace prirotra.Mesh.Sharp
         
         public static unsafe double[] GetThreePointTransformation(double[] pFromPoints, double[] pToPoints)
         {
-            // The array is created before the try, so on failure it comes back still holding 16
-            // zeros rather than null.
+            // The array is created before the try, but on failure null is returned after the
+            // error has been traced.
             var result = new double [16];
             try
             {
@@ -52,7 +52,7 @@ namespace prirotra.Mesh.Sharp
                     }
                 }
             }
-            catch (Exception e) { e.TraceErrorException(); }
+            catch (Exception e) { e.TraceErrorException(); return null; }
             return result;
         }
 
