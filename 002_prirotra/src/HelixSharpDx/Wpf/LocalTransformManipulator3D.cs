@@ -299,7 +299,10 @@ namespace prirotra.HelixSharpDx.Wpf
                 return true;
             }
             else
+            {
+                capturedPreviousMaterial.DiffuseColor = capturedPreviousColor;
                 return false;
+            }
         }
 
         /// <summary>
