@@ -18,6 +18,7 @@ namespace prirotra.HelixSharpDx.Wpf
             // ToArray fixes the projected order before the indices are assigned, so index i always
             // matches the i-th projected point.
             return pointsWS
+                .AsSequential()
                 .Select(t => viewport.Project(t).ToPoint())
                 .ToArray()
                 .Select((point, i) => new { point = point, index = i })
