@@ -20,6 +20,10 @@ namespace prirotra.Wpf
                 result.KeyFrames.Add(new DiscreteObjectKeyFrame(image, KeyTime.FromTimeSpan(time)));
                 time += frameTimeMs;
             }
+            if (time > System.TimeSpan.Zero)
+            {
+                result.Duration = new System.Windows.Duration(time);
+            }
             if (loop)
             {
                 result.RepeatBehavior = RepeatBehavior.Forever;
