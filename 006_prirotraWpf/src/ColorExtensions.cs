@@ -39,15 +39,15 @@ namespace prirotra.Wpf
             // For hue 150 the index is 2 and the fraction 0.5, so with saturation and value at 1
             // the result is red 0, green 1 and blue 0.5.
             hue = hue % 360f;
+            if (hue < 0) hue += 360f;
             int segmentIndex = (int)Math.Floor(hue / 60f);
             float fraction = hue / 60f - segmentIndex;
             float a = value * (1f - saturation);
             float b = value * (1f - saturation * fraction);
             float c = value * (1f - saturation * (1f - fraction));
             // a is the minimum channel, b falls and c rises across a segment, and each case
-            // assigns them to red, green and blue. A negative hue stays negative after the
-            // remainder, so its index falls outside 0 to 5 and the final return uses the segment 0
-            // formula.
+            // assigns them to red, green and blue. A negative hue is shifted into 0 to 360 after
+            // the remainder, so its index stays within 0 to 5.
             switch (segmentIndex)
             {
                 case 0: // red max

@@ -25,9 +25,9 @@ namespace prirotra.Wpf
         {
             saturation = Math.Min(1.0f, Math.Max(0.0f, saturation));
             value = Math.Min(1.0f, Math.Max(0.0f, value));
-            // A negative hue stays negative after %, gives a negative section and falls into the
-            // default case.
+            // A negative hue stays negative after %, so it is shifted into the positive range.
             hue %= 360;
+            if (hue < 0) hue += 360;
             //https://www.rapidtables.com/convert/color/hsv-to-rgb.html
             var c = value * saturation;
 
