@@ -48,6 +48,9 @@ namespace prirotra.Wpf
                         np = p2;
                     }
                 }
+
+                if (f.IsClosed)
+                    len += (f.StartPoint - np).Length;
             }
 
             return len;
