@@ -34,7 +34,7 @@ namespace prirotra.Wpf.Selectors
         public Brush Fill { set => _ShapeVisual.Fill = value; }
         public Brush Stroke { set => _ShapeVisual.Stroke = value; }
 
-        public SelectorBase(Canvas on, Point start)
+        public SelectorBase(Canvas on, Point start) : this()
         {
             Init(on, start);
         }
@@ -102,8 +102,8 @@ namespace prirotra.Wpf.Selectors
             _SampleFactor = sampleFactor;
             _ShapeTestSize = new System.Drawing.Size((int)Math.Round(_Canvas.ActualWidth * _SampleFactor), (int)Math.Round(_Canvas.ActualHeight * _SampleFactor));
 
-            var shapeGeom = _Shape.RenderedGeometry;
-            // This scale is set on the shared rendered geometry itself.
+            var shapeGeom = _Shape.RenderedGeometry.Clone();
+            // This scale is set on a modifiable copy of the rendered geometry.
             shapeGeom.Transform = new ScaleTransform(_SampleFactor, _SampleFactor);
 
             var mask = shapeGeom.RenderToBitmap(Brushes.White, null, _ShapeTestSize.Width, _ShapeTestSize.Height, PixelFormats.Pbgra32);
