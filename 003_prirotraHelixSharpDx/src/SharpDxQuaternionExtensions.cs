@@ -31,8 +31,8 @@ namespace prirotra.HelixSharpDx
 			// first and third angles blend, so one is taken from Z and W and the other is set to
 			// zero.
 			var tSingularity = Singularity * tUnit;
-			if (tTest > tSingularity) return new Vector3(-2 * MathF.Atan2(p.Z, p.W), 90, 0);
-			if (tTest < -tSingularity) return new Vector3(2 * MathF.Atan2(p.Z, p.W), -90, 0);
+			if (tTest > tSingularity) return new Vector3(-2 * MathF.Atan2(p.Z, p.W), MathF.PI / 2, 0);
+			if (tTest < -tSingularity) return new Vector3(2 * MathF.Atan2(p.Z, p.W), -MathF.PI / 2, 0);
 			var tOut = new Vector3(MathF.Atan2(2 * (p.Y * p.Z + p.X * p.W), 1 - 2 * (tQX2 + tQY2)), MathF.Asin(2 * tTest / tUnit),
 			                       MathF.Atan2(2 * (p.X * p.Y + p.Z * p.W), 1 - 2 * (tQY2 + tQZ2)));
 			return tOut;
