@@ -135,7 +135,7 @@ namespace prirotra.HelixSharpDx
                 var ai = Points[i].Position;
                 var bi = Points[next].Position;
                 var a = Points[i].Position + directions[i] * radii[i];
-                var b = Points[next].Position - directions[next] * radii[i];
+                var b = Points[next].Position - directions[next] * radii[next];
                 for (var j = 0; j < steps; j++)
                 {
                     var factor = (float) j / (steps - 1);
