@@ -79,7 +79,7 @@ namespace prirotra.Mesh.Sharp
         {
             try
             {
-                var boolResultMesh = BooleanOperations.Compute(
+                using var boolResultMesh = BooleanOperations.Compute(
                 BooleanOperations.OPERATION_INTERSECTION,
                 new BooleanOperations.Parameters(this, thisMatrix, other, otherMatrix, tolerance));
                 int intersectionVcount = boolResultMesh.GetPositionsUnsafe().item_count;
@@ -149,14 +149,16 @@ namespace prirotra.Mesh.Sharp
         /// </returns>
         public MeshHandle TryApplyPhongBreakOnCopy(ItemType dotLimit)
         {
+            MeshHandle c = null;
             try
             {
-                var c = this.Copy();
+                c = this.Copy();
                 c.ApplyPhongBreak(dotLimit);
                 return c;
             }
             catch (Exception e)
             {
+                c?.Dispose();
                 ErrorHandling.DealMessageError(e);
             }
             return this;
