@@ -12,7 +12,7 @@ namespace prirotra.Mesh.Sharp
 
         public static unsafe bool TriangleMeshIsManifoldWithBorder(MeshHandle mesh)
         {
-            var r = TriangleMeshIsManifoldWithBorder(mesh);
+            var r = TriangleMeshIsManifoldWithBorder((void*)mesh);
             mesh.UpdateMemoryPressure();
             return r;
         }
