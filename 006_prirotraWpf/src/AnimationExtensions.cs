@@ -32,6 +32,9 @@ namespace prirotra.Wpf
                 anim.KeyFrames.Add(new DiscreteObjectKeyFrame(image, KeyTime.FromTimeSpan(timeStart)));
                 timeStart += frameTimeMs;
             }
+            if (timeStart > TimeSpan.Zero) {
+                anim.Duration = new Duration(timeStart);
+            }
             if (loop) {
                 anim.RepeatBehavior = RepeatBehavior.Forever;
             }
