@@ -29,6 +29,10 @@ namespace prirotra.Wpf
                         previous = p1;
                     }
                 }
+                if (figure.IsClosed)
+                {
+                    length += Point.Subtract(figure.StartPoint, previous).Length;
+                }
             }
             return length;
         }
