@@ -100,6 +100,7 @@ namespace Ralvirix.EasyModel.Clients.ViewModels {
                     lNewModifier = pPrefab.Clone();
                 }
 
+                lNewModifier = lNewModifier ?? lOldModifier;
                 if (lNewModifier != null)
                 {
                     Model.AddToothSpotModifier(lNewModifier, _SetModifierFor);
