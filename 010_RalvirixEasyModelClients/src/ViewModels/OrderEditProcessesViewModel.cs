@@ -92,6 +92,11 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 		public override void Destroy()
 		{
 			OrderEditingInfo.Unsubscribe(OnInfoChanged);
+			if (_ObservedProcess != null)
+			{
+				_ObservedProcess.Unsubscribe(OnProcessPropChanged);
+				_ObservedProcess = null;
+			}
 			base.Destroy();
 		}
 		#endregion
