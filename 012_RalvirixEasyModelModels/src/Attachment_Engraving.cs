@@ -217,7 +217,7 @@ namespace Ralvirix.EasyModel.Models
                 var nextRuneOffsetX = rune.WidthIncludingTrailingWhitespace * 1.2; 
                 // The next rune's anchor steps 1.2 times the glyph advance along the normal's
                 // horizontal part turned about Y, and is then snapped to the surface again.
-                var nextRunePosition = touchPoints[0].PointHit + Vector3.Transform(touchPoints[0].NormalAtHit * new Vector3(1, 0, 1), Quaternion.RotationAxis(Vector3.UnitY, 90f)) * (float)nextRuneOffsetX;
+                var nextRunePosition = touchPoints[0].PointHit + Vector3.Transform(touchPoints[0].NormalAtHit * new Vector3(1, 0, 1), Quaternion.RotationAxis(Vector3.UnitY, MathUtil.PiOverTwo)) * (float)nextRuneOffsetX;
                 touchPoints.Clear();
                 point = Vector3.TransformCoordinate(nextRunePosition, jawBoneMatrix);
                 search.FindNearestPointFromPoint(null, ref point, ref touchPoints, 1);
