@@ -188,6 +188,8 @@ namespace Ralvirix.EasyModel.Models
           return syncAgent;
 
         var lid = GenerateLid();
+        if (lid == null)
+          return null;
         lid.Transform(lidPose.ToMatrix().ToDoubleArray());
         return lid.ToHelixSharpDx();
       });
