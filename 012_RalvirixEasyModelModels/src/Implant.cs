@@ -177,9 +177,11 @@ namespace Ralvirix.EasyModel.Models
 				// result is a shell about 0.25 larger than the abutment.
 				var sdf = ManufacturerAbutment.At2Mesh.ToGeometry3Sharp().ToImplicit(spacing);
 				var shifted = new ImplicitOffset3d() { A = sdf, Offset = spacing };
-				// Rendered only within the abutment's original bounds, so the offset surface may
-				// be clipped at the box faces.
-				var surface = shifted.Render(ManufacturerAbutment.Geometry.Bound.ToGeometry3Sharp(), spacing, 0.02f);
+				// Rendered within the abutment's bounds grown by the offset plus one grid step, so
+				// the offset surface stays inside the box.
+				var bound = ManufacturerAbutment.Geometry.Bound;
+				var margin = new SharpDX.Vector3((float)(spacing * 2));
+				var surface = shifted.Render(new BoundingBox(bound.Minimum - margin, bound.Maximum + margin).ToGeometry3Sharp(), spacing, 0.02f);
 
 				return surface;
 			}
@@ -536,8 +538,12 @@ namespace Ralvirix.EasyModel.Models
 		{
 			Name = pOriginal.Name;
 			// Manufacturer is set before System, because the Manufacturer setter clears System.
-			// Clearance, socket spacing, width and alignment are not copied, so the clone keeps
-			// its field defaults.
+			// Alignment is not copied, so the clone keeps its field default. Whether preferences were
+			// considered is not copied either, so the clone takes the clearance proposed for its system.
+			_CutClearance = pOriginal._CutClearance;
+			_SpacingSocketProtection = pOriginal._SpacingSocketProtection;
+			_SocketWidth = pOriginal._SocketWidth;
+			_RegistrationExcludedFraction = pOriginal._RegistrationExcludedFraction;
 			Manufacturer = pOriginal.Manufacturer;
 			System = pOriginal.System;
 			CustomSystemDescription = pOriginal.CustomSystemDescription;
@@ -613,8 +619,8 @@ namespace Ralvirix.EasyModel.Models
 			}
 			if (args.Is(nameof(SpacingSocketProtection)) || args.Is(nameof(SocketWidth)))
 			{
-				// _SocketProtectionCache is not cleared, so a later Prepare call recomputes all
-				// three caches only when one of the analogue caches was null.
+				// All three caches are cleared, so the next Prepare call recomputes them together.
+				_SocketProtectionCache = null;
 				_SocketProtectionAnalogueCache = null;
 				_SocketProtectionPotentialAnalogueCache = null;
 			}
