@@ -385,6 +385,7 @@ namespace Ralvirix.EasyModel.Models
 				builder.AddSphere(Vector3.Zero, 1, 32, 32);
 				return new PhysicalGeometry(builder.ToMeshGeometry3D());
 			});
+			ScanRepaired.Subscribe(ScanRepairedChanged);
 			// A unit sphere also stands in for the base until this cache is replaced.
 			Base = new LazyCache<PhysicalGeometry>(token =>
 			{
@@ -392,6 +393,7 @@ namespace Ralvirix.EasyModel.Models
 				builder.AddSphere(Vector3.Zero, 1, 32, 32);
 				return new PhysicalGeometry(builder.ToMeshGeometry3D());
 			});
+		    Base.Subscribe(BaseChanged);
 		    ScanTransformed = new LazyCache<MeshHandle>(cancel =>
 		    {
 		        var pose = this.ScanToBasePose;
