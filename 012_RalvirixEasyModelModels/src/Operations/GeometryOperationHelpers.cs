@@ -161,7 +161,7 @@ namespace Ralvirix.EasyModel.Models.Operations {
 		SurfaceSeam projectedSeam = seamSampled.Project(projectionTarget);
 		cancel.ThrowIfCancellationRequested();
 		
-		DCurve3 seamDc = seamSampled.ToGeometry3Sharp();
+		DCurve3 seamDc = projectedSeam.ToGeometry3Sharp();
 		cancel.ThrowIfCancellationRequested();
 
 		DMesh3 dm = source.ToGeometry3Sharp();
