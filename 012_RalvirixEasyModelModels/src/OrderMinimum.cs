@@ -60,7 +60,26 @@ namespace Ralvirix.EasyModel.Models
 		public ObservableCollection<FileMeta> Files
 		{
 			get => _Files;
-			set => SetProperty(ref _Files, value);
+			set
+			{
+				if (_Files != null)
+				{
+					_Files.CollectionChanged -= OnFilesChanged;
+					foreach (var pFile in _Files)
+					{
+						pFile.PropertyChanged -= OnFilePropChanged;
+					}
+				}
+				SetProperty(ref _Files, value);
+				if (_Files != null)
+				{
+					_Files.CollectionChanged += OnFilesChanged;
+					foreach (var pFile in _Files)
+					{
+						pFile.PropertyChanged += OnFilePropChanged;
+					}
+				}
+			}
 		}
 		public event Action<OrderMinimum, NotifyCollectionChangedEventArgs> FilesChanged;
 		
