@@ -251,9 +251,13 @@ namespace Ralvirix.EasyModel.Models
                 var i = 0;
                 foreach (var gingivaCut in GingivaCuts)
                 {
-                    // A cut without a kept mesh passes null on and DesignOutputGeometryPart throws
-                    // ArgumentNullException.
+                    // A cut without a kept mesh produces no file.
                     var out2 = gingivaCut.Kept?.At2Mesh;
+                    if (out2 is null)
+                    {
+                        ++i;
+                        continue;
+                    }
 
                     yield return DesignOutputGeometryPart(
                         out2!,
