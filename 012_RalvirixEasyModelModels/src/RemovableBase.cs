@@ -609,7 +609,7 @@ namespace Ralvirix.EasyModel.Models
       // Make sure we ever create a closed surface anyway.
       StopperHeight = 1e2;
 
-      if (parameterSet == null)
+      if (parameterSet == null || !includingFreeParameters)
         return;
 
       // Side spacing is clamped to the range -0.1 to 0.2 by its setter.

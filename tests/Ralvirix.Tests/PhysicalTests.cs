@@ -105,6 +105,16 @@ namespace Ralvirix.Tests
 		}
 
 		[Fact]
+		public void LaboratoryParameterSetKeepsTheFreeParametersOfAnEditedStump()
+		{
+			var stump = new Stump { SpacingConeSide = 0.15, EyeletRadius = 0, IsEditingDone = true };
+			var laboratory = new RemovableParameterSet("ralvirix-au", "Laboratory", new MaterialDependentParameterTable(), new MaterialDependentParameterTable(), 0.025);
+			stump.ConsiderPreferences(null, laboratory);
+			Assert.Equal(0.15, stump.SpacingConeSide);
+			Assert.Equal(0, stump.EyeletRadius);
+		}
+
+		[Fact]
 		public void PhysicalGeometryKeepsTheHelixAndTheNativeMeshInStep()
 		{
 			var builder = new MeshBuilder(false, false, false);
