@@ -61,6 +61,8 @@ namespace Ralvirix.EasyModel.Models
           points.Add(p);
         }
       }
+      if (points.Count < 2)
+        return null;
       // The tube cross-section is an 8-sided circle of radius 0.09375 mm, giving a diameter equal
       // to seamSize.
       var tg = new TubeGenerator(new DCurve3(points, model.Closed), g3.Polygon2d.MakeCircle(seamSize * 0.5f, seamCircleSamples, 0)) { Capped = false };
