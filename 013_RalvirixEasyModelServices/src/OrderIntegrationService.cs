@@ -214,7 +214,7 @@ namespace Ralvirix.EasyModel.Services
 
                     ErrorHandling.MessageInfo($"starting \"{pathStr}\" with arguments \"{args}\"");
 
-                    Process.Start(pathStr, args);
+                    Process.Start(pathStr, args)?.Dispose();
 
                     ok = true;
                 }
