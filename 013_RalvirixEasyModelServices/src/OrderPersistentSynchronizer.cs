@@ -209,7 +209,7 @@ namespace Ralvirix.EasyModel.Services
             {
                 // Each subfolder that holds an exchange file is one order; folders without one are
                 // skipped.
-                foreach (var dir in Directory.EnumerateDirectories(_UserService.CustomerDataFolder))
+                foreach (var dir in Directory.EnumerateDirectories(_UserService.CustomerDataFolder).ToArray())
                 {
                     if (File.Exists(Path.Combine(dir, ORDER_EXCHANGE_FILE_NAME)))
                     {
