@@ -64,11 +64,15 @@ namespace Ralvirix.EasyModel.Services
                     // rewrites the string it is given.
                     var scan = templateScan;
                     ReplaceToken(ref scan, "{FileName}", file.FileName);
-                    // Only Scan entries carry a type; for other files {Type} is left in the entry
-                    // text as written.
+                    // Only Scan entries carry a type; for other files {Type} gets the empty-entry
+                    // default.
                     if (file is Scan)
                     {
                         ReplaceToken(ref scan, "{Type}", (file as Scan).Type?.Name);
+                    }
+                    else
+                    {
+                        ReplaceToken(ref scan, "{Type}", null);
                     }
 
                     files += scan + "\n\n";
