@@ -136,10 +136,6 @@ namespace Ralvirix.EasyModel.Services
 				stream.Position = 0;
 				targetFiles = targetFiles.Append(new TargetFileFromOpenStream(new FileMeta("exchange.json"), stream));
 			}
-			catch (Exception e)
-			{
-				e.DealMessageError();
-			}
 			finally
 			{
 				// Runs whether or not serialization succeeded; without it the order object would
@@ -234,7 +230,7 @@ namespace Ralvirix.EasyModel.Services
 					var finalLine = lineTemplate;
 					lineNumber++;
 					ReplaceToken(ref finalLine, "{LineNumber}", lineNumber.ToString());
-					ReplaceToken(ref finalLine, "{Name}", jobGroup.Name);
+					ReplaceToken(ref finalLine, "{Name}", jobGroup.Name?.ReplaceXmlCharacters().BuildString());
 					ReplaceToken(ref finalLine, "{Quantity}", jobGroup.Count.ToString());
 					jobs.Append(finalLine);
 				}
