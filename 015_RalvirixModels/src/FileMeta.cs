@@ -56,7 +56,7 @@ namespace Ralvirix.Models
                 if (SetProperty(ref _Path, value))
                 {
                     FileName = System.IO.Path.GetFileName(_Path);
-                    PathAbsolute = System.IO.Path.GetFullPath(_Path);
+                    PathAbsolute = string.IsNullOrEmpty(_Path) ? null : System.IO.Path.GetFullPath(_Path);
                     // Extension without the dot, e.g. "a/b.STL" gives "STL"; no case change, so
                     // compare it ignoring case.
                     Extension = System.IO.Path.GetExtension(_Path).TrimStart('.');
@@ -136,7 +136,7 @@ namespace Ralvirix.Models
         /// </summary>
         public override bool Equals(object obj)
         {
-            return (obj as FileMeta)?.PathAbsolute == PathAbsolute;
+            return obj is FileMeta other && other.PathAbsolute == PathAbsolute;
         }
 
         public override int GetHashCode()
