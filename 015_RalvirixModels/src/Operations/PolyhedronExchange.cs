@@ -255,9 +255,12 @@ namespace Ralvirix.Models.Operations
                     throw new ArgumentException($"entry \"{entryPath}\" not found in mesh archive \"{archivePath}\"");
 
                 using (Stream entryStream = entry.Open())
+                using (var buffer = new MemoryStream())
                 {
+                    entryStream.CopyTo(buffer);
+                    buffer.Position = 0;
                     // The entry's own extension chooses the format hint.
-                    return Import(entryStream, file.Extension);
+                    return Import(buffer, file.Extension);
                 }
 
             }
