@@ -54,7 +54,11 @@ namespace Ralvirix.UiShared.ViewModels
         {
             // Title reads through this property, so it is null while no interaction has been set.
             get => _Interaction;
-            protected set => SetProperty(ref _Interaction, value);
+            protected set
+            {
+                if (SetProperty(ref _Interaction, value))
+                    RaisePropertyChanged(nameof(Title));
+            }
         }
 
         /// <summary>
