@@ -121,14 +121,14 @@ namespace Ralvirix.UiShared.ViewModels
             get => _Viewport;
             set
             {
-                if (_Viewport != null)
+                if (_Viewport != null && !ReferenceEquals(_Viewport, value))
                 {
                     _Viewport.MouseRightButtonUp -= OnViewportMouseRightButtonUp;
                     _Viewport.OnRendered -= OnViewportRendered;
                 }
 
-                // Assigning the same viewport again returns here with its handlers already
-                // removed, so the viewport stops raising rendered and right button events to this
+                // Assigning the same viewport again returns here with its handlers still
+                // attached, so the viewport keeps raising rendered and right button events to this
                 // instance.
                 if (!SetProperty(ref _Viewport, value))
                 {
