@@ -1,8 +1,9 @@
 /*
- * Stand-in for the order system's SOAP services, written from the program's callers (013
- * UserService, OutboxService and the request templates in 013/Assets; the answer shapes from the
- * XmlSerializer classes in 015: ContactInNavision, ShippingAddressesResponse, OrderInNavision,
- * JobGroupInNavision, and 014 ShippingJob). Real work: requests are read as XML (elements by local
+ * Stand-in for the order system's SOAP services, written from the program's callers
+ * (Ralvirix.EasyModel.Services: UserService, OutboxService and the request templates in its
+ * Assets; the answer shapes from the XmlSerializer classes in Ralvirix.Models: ContactInNavision,
+ * ShippingAddressesResponse, OrderInNavision, JobGroupInNavision, and Ralvirix.Environment's
+ * ShippingJob). Real work: requests are read as XML (elements by local
  * name), checked against customers.json, orders are recorded in orders.jsonl and calculated from
  * the price list. Answers are SOAP envelopes; a refusal is a SOAP fault with status 500.
  */

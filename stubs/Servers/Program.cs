@@ -1,6 +1,7 @@
 /*
- * Stand-in server, written from the program's callers in this repo (013 UserService and
- * OutboxService, 016 SharePointService, UpdateService and SelfUpdateService); it is not the real
+ * Stand-in server, written from the program's callers in this repo (UserService and
+ * OutboxService of Ralvirix.EasyModel.Services; SharePointService, UpdateService and
+ * SelfUpdateService of Ralvirix.Services); it is not the real
  * order system, upload function or update host. One small ASP.NET Core program on loopback plays
  * all three, from its own data folder; every answer is computed from the request and that data.
  *   start: dotnet run --project stubs/Servers -- --urls http://127.0.0.1:5099 [--data <folder>]

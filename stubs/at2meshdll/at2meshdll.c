@@ -1,7 +1,7 @@
 /*
  * at2meshdll.c - a stand-in for the maker's native mesh kernel (at2meshdll.dll), which cannot be
- * had. Written from the C# declarations in 001_prirotra/src/Mesh/Sharp (and their callers in
- * 002, 012, 013, 015, 016); only the entry points those callers reach are written.
+ * had. Written from the C# declarations in prirotra/src/Mesh/Sharp (and their callers in
+ * prirotra.HelixSharpDx, prirotra.Wpf and the Ralvirix projects); only the entry points those callers reach are written.
  *
  * ABI (as the C# declares it, all cdecl): Result {int32 code; char message[60]} returned by value;
  * UAd/UAi {T* data; int32 itemCount; int32 itemDimension} and UBuf {uint8* data; int64 length}
@@ -19,7 +19,7 @@
  * normals, TransformMesh (4x4 row-vector matrix: x' = x*m0 + y*m4 + z*m8 + m12, affine, winding
  * kept), bounding box (min xyz, max xyz), Combine (concatenation), sub-mesh from faces, binary STL
  * to memory (applyStlTransformation maps (x,y,z) -> (x,-z,y), the inverse of the import fix
- * (x,y,z) -> (x,z,-y) in 015 PolyhedronExchange), StoreTriangleMeshToMemory (own simple dump:
+ * (x,y,z) -> (x,z,-y) in Ralvirix.Models' PolyhedronExchange), StoreTriangleMeshToMemory (own simple dump:
  * int32 nv, int32 nt, nv*3 doubles, nt*3 int32), exact and epsilon duplicate-vertex merges,
  * degenerate (repeated index or coincident corners) and duplicate triangle removal, vertex
  * deletion (incident triangles go, vertices are renumbered), artifact deletion (connected

@@ -175,7 +175,7 @@ namespace Ralvirix.Tests
 			return Path.Combine(new[] { folder }.Concat(parts).ToArray());
 		}
 
-		public static string Template(string name) => File.ReadAllText(RepoPath("013_RalvirixEasyModelServices", "Assets", name));
+		public static string Template(string name) => File.ReadAllText(RepoPath("Ralvirix.EasyModel.Services", "Assets", name));
 
 		[Fact]
 		public void RegisterOrderGivesIdsAndSerialNumbers()

@@ -95,7 +95,7 @@ namespace prirotra.Tests
 			Assert.Equal(MeshTests.CUBE_INDICES, back.GetIndicesCopy());
 		}
 
-		// as 015's CLOSED, which the jobs pass
+		// as Ralvirix.Models' CLOSED, which the jobs pass
 		private static readonly ManifoldDefinition CLOSED = new() { IsWithBoundary = false, BoundaryMaxDimThreshold = double.PositiveInfinity };
 
 		[Fact]
