@@ -38,27 +38,27 @@ namespace prirotra.DotNet
 		{
 			lock (_ReplacementsLock)
 			{
-			if (_UmlautsReplacements == null)
-			{
-				_UmlautsReplacements = new();
-				_UmlautsReplacements['ü'] = "ue";
-				_UmlautsReplacements['ö'] = "oe";
-				_UmlautsReplacements['ä'] = "ae";
-				_UmlautsReplacements['Ü'] = "Ue";
-				_UmlautsReplacements['Ö'] = "Oe";
-				_UmlautsReplacements['Ä'] = "Ae";
-				_UmlautsReplacements['ß'] = "ss";
-			}
+				if (_UmlautsReplacements == null)
+				{
+					_UmlautsReplacements = new();
+					_UmlautsReplacements['ü'] = "ue";
+					_UmlautsReplacements['ö'] = "oe";
+					_UmlautsReplacements['ä'] = "ae";
+					_UmlautsReplacements['Ü'] = "Ue";
+					_UmlautsReplacements['Ö'] = "Oe";
+					_UmlautsReplacements['Ä'] = "Ae";
+					_UmlautsReplacements['ß'] = "ss";
+				}
 
-			if (_XmlReplacements == null)
-			{
-				_XmlReplacements = new();
-				_XmlReplacements['<'] = "&lt;";
-				_XmlReplacements['>'] = "&gt;";
-				_XmlReplacements['&'] = "&amp;";
-				_XmlReplacements['\''] = "&apos;";
-				_XmlReplacements['\"'] = "&quot;";
-			}
+				if (_XmlReplacements == null)
+				{
+					_XmlReplacements = new();
+					_XmlReplacements['<'] = "&lt;";
+					_XmlReplacements['>'] = "&gt;";
+					_XmlReplacements['&'] = "&amp;";
+					_XmlReplacements['\''] = "&apos;";
+					_XmlReplacements['\"'] = "&quot;";
+				}
 			}
 		}
 
