@@ -105,8 +105,8 @@ namespace Ralvirix.EasyModel.Models {
     }
 
     protected override PhysicalGeometry GeneratePhysical() {
-      // The plate is dropped to one unit above the jaw bone's bottom height, mirrored in Y for jaw
-      // bone type 0.
+      // The plate is dropped to one unit above the jaw bone's bottom height; Y is negated for jaw
+      // bone type 1, whose base pose, unlike type 0's, does not turn Y over.
       var positionY = ((float) InJawBone.BottomHeight - 1) * (JawBoneTypeId == 0 ? 1f : -1f);
       PoseLocal = new SharpDxPose(new Vector3(PoseLocal.Position.X, positionY, PoseLocal.Position.Z), PoseLocal.Rotation);
 

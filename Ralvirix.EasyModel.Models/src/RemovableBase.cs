@@ -619,7 +619,7 @@ namespace Ralvirix.EasyModel.Models
       EyeletRadius = parameterSet.ValueIsSupportingEyelet(Materials) ? 1.25d : 0;
     }
 
-    [Obsolete("due to 1003510: Unterschied Print/Design im Hinblick auf die Lizenz")]
+    [Obsolete("Unterschied Print/Design im Hinblick auf die Lizenz")]
     public virtual void Reset()
     {
       // We keep some constants so that the parameter count is the same for
