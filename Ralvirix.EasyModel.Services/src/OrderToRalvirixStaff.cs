@@ -66,14 +66,7 @@ namespace Ralvirix.EasyModel.Services
                     ReplaceToken(ref scan, "{FileName}", file.FileName);
                     // Only Scan entries carry a type; for other files {Type} gets the empty-entry
                     // default.
-                    if (file is Scan)
-                    {
-                        ReplaceToken(ref scan, "{Type}", (file as Scan).Type?.Name);
-                    }
-                    else
-                    {
-                        ReplaceToken(ref scan, "{Type}", null);
-                    }
+                    ReplaceToken(ref scan, "{Type}", (file as Scan)?.Type?.Name);
 
                     files += scan + "\n\n";
                 }

@@ -17,7 +17,6 @@ namespace prirotra.DotNet
 			using (System.IO.Stream dataStream = request.GetRequestStream())
 			{
 				dataStream.Write(byteArray, 0, byteArray.Length);
-				dataStream.Close();
 			}
 		}
 	}
