@@ -53,8 +53,9 @@ namespace Ralvirix.EasyModel.Models {
     }
 
     public override void AttachPre(ref MeshHandle to, JawBone toJawBone) {
-      // The part may yield null, as the placeholder does, and that null is passed on to the union.
+      // The part may yield null, as the placeholder does; the target then stays as it is.
       var partHere = Parts[toJawBone.JawBoneTypeId];
+      if (partHere.Value == null) return;
         var toHereDxXform = (toJawBone.BasePose + this.PoseTotal()).ToMatrix().ToDoubleArray();
         to = BooleanOperations.BooleanUnion(to, partHere.Value, toHereDxXform, 0.25);
     }

@@ -32,6 +32,7 @@ namespace prirotra.Mesh.Sharp
             catch (Exception e)
             {
                 ErrorHandling.DealMessageError(e);
+                throw;
             }
             return new GraphHandle(result);
         }

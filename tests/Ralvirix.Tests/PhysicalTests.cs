@@ -69,6 +69,14 @@ namespace Ralvirix.Tests
 			typeof(Jaw).GetMethod("Jaw_OnDeserialized", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(jaw, new object[] { default(StreamingContext) });
 			Assert.Same(mandible, stump.PoseParent);
 
+			// a snap attachment whose part yields no mesh leaves the bone's mesh as it is
+			var builder = new MeshBuilder(false, false, false);
+			builder.AddBox(Vector3.Zero, 1, 1, 1);
+			var bone = new PhysicalGeometry(builder.ToMeshGeometry3D()).At2Mesh;
+			var attached = bone;
+			new Attachment_xSNAP_Clamp().AttachPre(ref attached, mandible);
+			Assert.Same(bone, attached);
+
 			jaw.RemoveToothSpotModifier(stump, stump.Spot);
 			Assert.Null(mandible.Quadrants[0].ToothSpots[2].Modifier);
 			Assert.Null(stump.PoseParent);

@@ -39,6 +39,10 @@ namespace prirotra.Tests
 		{
 			using var cube = Cube();
 			using var graph = cube.CreateTriangleGraph();
+			// a failed graph creation throws rather than handing on a graph that wraps no graph
+			var disposed = Cube();
+			disposed.Dispose();
+			Assert.ThrowsAny<Exception>(() => disposed.CreateTriangleGraph());
 			var seam = new SurfaceSeam { Closed = true };
 			var changes = 0;
 			seam.PropertyChanged += (s, e) => changes += e.Is(nameof(SurfaceSeam.Points)) ? 1 : 0;

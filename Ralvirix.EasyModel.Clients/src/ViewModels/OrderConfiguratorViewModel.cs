@@ -522,6 +522,9 @@ namespace Ralvirix.EasyModel.Clients.ViewModels
 			}
 			catch (Exception lEx)
 			{
+				// A cancelled import leaves the indicator to the newer request that cancelled it.
+				if (!(lEx is OperationCanceledException))
+					IsPreviewLoading = false;
 				lEx.DealMessageError();
 			}
 		}

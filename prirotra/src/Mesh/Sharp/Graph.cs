@@ -40,9 +40,8 @@ namespace prirotra.Mesh.Sharp
 		public static extern unsafe Result GetTriangleGraphRequiredMemory(IntPtr in_graphptr, long* out_memory);
 
 		/// <summary>
-		/// Errors are only logged; on failure the returned handle wraps a null pointer instead of
-		/// throwing. The native Result is not checked, so a returned error code also goes
-		/// unnoticed.
+		/// Errors, including a returned error code, are logged and rethrown, so no handle wraps a
+		/// null pointer.
 		/// </summary>
 		public static unsafe GraphHandle CreateTriangleGraph(this MeshHandle mesh, int subdiv = 0)
 		{
@@ -50,7 +49,7 @@ namespace prirotra.Mesh.Sharp
 			try
 			{
 				using (new ScopeTracer("CreateTriangleGraph"))
-					CreateTriangleGraph((void*)mesh, subdiv, &outGraphPtr);
+					CreateTriangleGraph((void*)mesh, subdiv, &outGraphPtr).ThrowIfError();
 				// Building the graph may change memory held by the mesh, so its pressure is
 				// refreshed.
 				mesh.UpdateMemoryPressure();
@@ -58,6 +57,7 @@ namespace prirotra.Mesh.Sharp
 			catch (Exception e)
 			{
 				e.TraceErrorException();
+				throw;
 			}
 
 			return new GraphHandle(outGraphPtr);

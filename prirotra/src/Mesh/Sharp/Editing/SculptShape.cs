@@ -101,7 +101,7 @@ namespace prirotra.Mesh.Sharp.Editing
         	)
         {
 
-        	// Receives the native output array. Nothing here reads it back or deletes it.
+        	// Receives the native output array. Nothing here reads it back; it is deleted after the call.
         	UnmanagedArray_double
 	            positions = default;
 
@@ -116,6 +116,7 @@ namespace prirotra.Mesh.Sharp.Editing
 			            // The ToUnmanaged views are only valid inside the fixed block, because
 			            // they wrap the pinned addresses.
 			            pFunction(pMeshHandle, pSelection.ToUnmanaged(pSelectionLock), pWeights.ToUnmanaged(pWeightsLock), &positions).ThrowIfError();
+			            positions.Delete().ThrowIfError();
                     }
 	            }
             }
